@@ -1,0 +1,19 @@
+using UnityEngine;
+using UnityEngine.PostProcessing;
+
+public class CrossSceneController : MonoBehaviour {
+	public static bool allLoadedInMain = false;
+
+	public CrossSceneController() {
+	}
+
+	private void Awake() {
+		SaveLoad.Initialize();
+		Debug.Log("[XSC]:initialized");
+		PostProcessingBehaviour component = Camera.main.GetComponent<PostProcessingBehaviour>();
+		ChromaticAberrationModel chromaticAberration = component.profile.chromaticAberration;
+		var setting = chromaticAberration.settings;
+		setting.intensity = 0f;
+		chromaticAberration.settings = setting;
+	}
+}

@@ -1,0 +1,201 @@
+using System.Runtime.CompilerServices;
+using System.IO;
+using UnityEngine;
+
+public class ReaderWrapper : BinaryReader {
+
+    public readonly Stream input;
+
+    public ReaderWrapper(Stream input)
+        : base(input) {
+        this.input = input;
+    }
+
+    public ReaderWrapper()
+        : this(new UnboundStream()) { }
+
+    public ReaderWrapper(byte[] bytes)
+        : this(new MemoryStream(bytes)) { }
+
+    public Vector2 ReadVector2() {
+        return new Vector2(ReadSingle(), ReadSingle());
+    }
+
+    public void FixRigidbody2D(Rigidbody2D rb) {
+        rb.position = ReadVector2();
+        Vector3 sigh = rb.position;
+        sigh.z = rb.transform.position.z;
+        rb.transform.position = sigh;
+        rb.velocity = ReadVector2();
+        rb.rotation = ReadSingle();
+        rb.angularVelocity = ReadSingle();
+    }
+
+    public Vector2i ReadVector2i() {
+        return new Vector2i(ReadInt32(), ReadInt32());
+    }
+
+    PartBase RecreateUniversalPart() {
+        string name = ReadString();
+
+        GameObject part = GameObject.Instantiate(PartBase.prefabsByCodeName[name]);
+        PartBase partCode = part.GetComponent<PartBase>();
+        partCode.isInstantiated = true;
+
+        int tier = ReadInt32();
+        partCode.SetTier(tier);
+
+        int health = ReadInt32();
+        partCode.health = health;
+
+        return partCode;
+    }
+
+    public PartBase RecreateShipPart(Ship shipCode) {
+        PartBase part = RecreateUniversalPart();
+        GameObject obj = part.gameObject;
+
+        Vector2i tile = ReadVector2i();
+        int rot = ReadInt32();
+        shipCode.MountPart(obj, tile, rot);
+
+        part.Start();
+        part.DeserializeSpecificData(this);
+        return part;
+    }
+
+    public PartBase RecreateLonePart() {
+        PartBase part = RecreateUniversalPart();
+        GameObject obj = part.gameObject;
+        Util.AddRigRigidbody2D(obj);
+        Rigidbody2D rb = part.GetComponent<Rigidbody2D>();
+        FixRigidbody2D(rb);
+
+        part.Start();
+        part.DeserializeSpecificData(this);
+        return part;
+    }
+
+    public PartBase[] RecreateLoneParts() {
+        int count = ReadInt32();
+        PartBase[] engines = new PartBase[count];
+        for (int i = 0; i < count; i++) {
+            engines[i] = RecreateLonePart();
+        }
+        return engines;
+    }
+
+    public Ship RecreateEnemyShip() {
+        GameObject obj = GameObject.Instantiate(ResourceLoader.prefabShip);
+        Ship code = obj.GetComponent<Ship>();
+
+        FixRigidbody2D(obj.GetComponent<Rigidbody2D>());
+
+        //Spawn ship parts
+        int numParts = ReadInt32();
+        for (int i = 0; i < numParts; i++) {
+            RecreateShipPart(code);
+        }
+
+        //Add component
+        bool aggressive = ReadBoolean();
+        AI ai = obj.AddComponent<AI>();
+        ai.aggressive = aggressive;
+
+        Despawnable d = obj.AddComponent<Despawnable>();
+
+        //Bounty
+        int bounty = ReadInt32();
+        code.bounty = bounty;
+
+        return code;
+    }
+
+    public Ship[] RecreateEnemyShips() {
+        int numEnemies = ReadInt32();
+
+        Ship[] enemies = new Ship[numEnemies];
+        for (int i = 0; i < numEnemies; i++) {
+            enemies[i] = RecreateEnemyShip();
+        }
+
+        return enemies;
+    }
+
+    public Ship RecreatePlayerShip() {
+        GameObject shipObj = GameObject.Instantiate(ResourceLoader.prefabShip);
+        Ship ship = shipObj.GetComponent<Ship>();
+        Ship.local = ship;
+
+        FixRigidbody2D(shipObj.GetComponent<Rigidbody2D>());
+
+        //Spawn ship parts
+        int numParts = ReadInt32();
+        for (int i = 0; i < numParts; i++) {
+            RecreateShipPart(ship);
+        }
+
+        return ship;
+    }
+
+    public void FixChaseCam(GameObject target, ChaseCam cam) {
+        Vector2 p = ReadVector2();
+        Vector2 v = ReadVector2();
+        cam.Snap(target, p, v);
+    }
+
+    public Asteroid RecreateAsteroid() {
+        int size = ReadInt32();
+        int variant = ReadInt32();
+        int health = ReadInt32();
+
+        GameObject asteroidObj = Asteroid.SpawnAsteroid(Vector2.zero, size, variant);
+        Asteroid asteroid = asteroidObj.GetComponent<Asteroid>();
+
+        asteroid.health = health;
+
+        FixRigidbody2D(asteroid.GetComponent<Rigidbody2D>());
+
+        Item.DeserializedAmbiguous(this);
+
+        return asteroid;
+    }
+
+    public Asteroid[] RecreateAsteroids() {
+        int count = ReadInt32();
+        Asteroid[] asteroids = new Asteroid[count];
+        for (int i = 0; i < count; i++) {
+            asteroids[i] = RecreateAsteroid();
+        }
+
+        return asteroids;
+    }
+
+    public Case RecreateCase() {
+        Vector2 pos = ReadVector2();
+
+        GameObject caseObj = GameObject.Instantiate(ResourceLoader.casePrefab, pos, Quaternion.identity);
+        Case caseCode = caseObj.GetComponent<Case>();
+
+        Item prize = Item.DeserializedAmbiguous(this);
+        caseCode.prize = prize;
+
+        int respins = ReadInt32();
+        caseCode.respins = respins;
+
+        bool claimed = ReadBoolean();
+        caseCode.claimed = claimed;
+
+        return caseCode;
+    }
+
+    public Case[] RecreatCases() {
+        int count = ReadInt32();
+        Case[] cases = new Case[count];
+        for (int i = 0; i < count; i++) {
+            cases[i] = RecreateCase();
+        }
+
+        return cases;
+    }
+}
