@@ -199,7 +199,7 @@ public class Audio
     /// <summary>
     /// Plays without a channel, so this sound never cuts off another.
     /// </summary>
-    public static int Play(int index, bool varyRate, float volume = 1, float rate = 1, bool loop = false)
+    public static int Play(int index, bool varyRate = false, float volume = 1, float rate = 1, bool loop = false)
     {
         return PlayOnChannel(index, varyRate, null, volume, rate, loop);
     }

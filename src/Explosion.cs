@@ -82,7 +82,7 @@ public class Explosion : MonoBehaviour {
         return GenerateExplosion(pos, size, ringColor, particleColor, volume, 1f, false);
     }
 
-    public static Explosion GenerateExplosion(Vector2 pos, float size, Color ringColor, Color particleColor, float volume, float pitch, bool highBass) {
+    public static Explosion GenerateExplosion(Vector2 pos, float size, Color ringColor, Color particleColor, float volume, float pitch, bool highBass = false) {
         GameObject explosionObject = GameObject.Instantiate(ResourceLoader.prefabExplosion, pos, Quaternion.identity);
         Explosion explosion = explosionObject.GetComponent<Explosion>();
 

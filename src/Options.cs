@@ -1,6 +1,6 @@
 /*
- * Loads the saved zoom value into the slider on start, only if one exists, and writes the slider
- * value back to the meta save data whenever it changes.
+ * Loads the saved zoom and difficulty values into their sliders on start, the zoom only if one
+ * exists, and writes both slider values back to the meta save data whenever one changes.
  */
 using UnityEngine;
 using UnityEngine.UI;
@@ -13,14 +13,18 @@ public class Options : MonoBehaviour
 
 	private void Start()
 	{
+		// Read before any slider moves: moving one saves both sliders' values.
+		float difficulty = SaveLoad.metaFile.GetFloat("optionDifficulty");
 		if (SaveLoad.metaFile.HasValue("optionZoom"))
 		{
 			zoomSlider.value = SaveLoad.metaFile.GetFloat("optionZoom");
 		}
+		difficultySlider.value = difficulty;
 	}
 
 	public void OnChanged()
 	{
 		SaveLoad.metaFile.SetFloat("optionZoom", zoomSlider.value);
+		SaveLoad.metaFile.SetFloat("optionDifficulty", difficultySlider.value);
 	}
 }

@@ -43,19 +43,19 @@ public class SaveLoad {
         shipObj.name = "Ship [Player]";
         ship.MountPart(ResourceLoader.prefabPartCore, new Vector2i(0, 0), 0);
 
-        GameObject b1 = PartBase.SpawnLonePart(ResourceLoader.prefabPartBlock, new Vector2(10, 0), null, null);
+        PartBase b1 = PartBase.SpawnLonePart(ResourceLoader.prefabPartBlock, new Vector2(10, 0), null, null);
         b1.GetComponent<Rigidbody2D>().velocity = new Vector2(-6, 0);
         
-        GameObject b2 = PartBase.SpawnLonePart(ResourceLoader.prefabPartBlock, new Vector2(-10, 0), null, null);
+        PartBase b2 = PartBase.SpawnLonePart(ResourceLoader.prefabPartBlock, new Vector2(-10, 0), null, null);
         b2.GetComponent<Rigidbody2D>().velocity = new Vector2(6, 0);
         
-        GameObject t1 = PartBase.SpawnLonePart(ResourceLoader.prefabPartTurret, new Vector2(0, 10), null, null);
+        PartBase t1 = PartBase.SpawnLonePart(ResourceLoader.prefabPartTurret, new Vector2(0, 10), null, null);
         t1.GetComponent<Rigidbody2D>().velocity = new Vector2(0, -6);
         
-        GameObject th1 = PartBase.SpawnLonePart(ResourceLoader.prefabPartThruster, new Vector2(-1.4f, -10), null, Quaternion.Euler(0, 0, 180));
+        PartBase th1 = PartBase.SpawnLonePart(ResourceLoader.prefabPartThruster, new Vector2(-1.4f, -10), null, Quaternion.Euler(0, 0, 180));
         th1.GetComponent<Rigidbody2D>().velocity = new Vector2(0, 6);
         
-        GameObject th2 = PartBase.SpawnLonePart(ResourceLoader.prefabPartThruster, new Vector2(1.4f, -10), null, Quaternion.Euler(0, 0, 180));
+        PartBase th2 = PartBase.SpawnLonePart(ResourceLoader.prefabPartThruster, new Vector2(1.4f, -10), null, Quaternion.Euler(0, 0, 180));
         th2.GetComponent<Rigidbody2D>().velocity = new Vector2(0, 6);
 
         fieldNumGames++;
