@@ -72,6 +72,8 @@ namespace GameHost {
             premiumButton.onClick.AddListener(menu.PlayButtonClickAudio);
             premium.AddComponent<PulsingButton>();
             menu.buyPremiumButtons = new Button[] { premiumButton };
+            Btn("Restore Purchases Button", canvas, -300, -170, 300, 60, "Restore Purchases",
+                () => GameObject.FindGameObjectWithTag("Cross Scene").GetComponent<InAppPurchases>().RestorePurchases(), menu.PlayButtonClickAudio);
             GameObject[] buttons = { play.gameObject, optionsButton.gameObject, premium };
             for (int i = 0; i < buttons.Length; i++) {
                 int index = i;

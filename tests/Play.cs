@@ -1,0 +1,45 @@
+// Plays the game through the host as a player would: loads a scene with the host's builders, runs
+// the host's commands and reads the log. All tests share one data folder, as one installation does.
+using System;
+using System.IO;
+using GameHost;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+static class Play {
+    public static readonly string DataDir = Path.Combine(Path.GetTempPath(), "game-tests-" + Environment.ProcessId);
+    static int errorsAtStart;
+
+    /// <summary>Loads a scene; the saved game is deleted first unless keepGame.</summary>
+    public static string Start(string scene, bool keepGame = false, string platform = "LinuxPlayer") {
+        if (!keepGame) DeleteGame();
+        errorsAtStart = Debug.errorCount;
+        return Log(() => Host.Start(scene, DataDir, 1, platform));
+    }
+
+    public static void DeleteGame() {
+        Directory.CreateDirectory(Path.Combine(DataDir, "data"));
+        if (SaveLoad.gameFile != null) SaveLoad.DeleteGame();
+        else File.Delete(Path.Combine(DataDir, "data", "game.dat"));
+    }
+
+    /// <summary>Runs host commands and returns what they printed.</summary>
+    public static string Do(params string[] commands) {
+        return Log(() => { foreach (string command in commands) Host.Execute(command); });
+    }
+
+    static string Log(Action action) {
+        StringWriter log = new StringWriter();
+        TextWriter old = Console.Out;
+        Console.SetOut(log);
+        try { action(); } finally { Console.SetOut(old); }
+        return log.ToString();
+    }
+
+    public static GameObject Find(string path) { return Host.Find(path); }
+    public static T Get<T>(string path) { return Find(path).GetComponent<T>(); }
+
+    public static void NoErrors() { Assert.Equal(errorsAtStart, Debug.errorCount); }
+}
