@@ -135,4 +135,170 @@ public class GameTests {
         Assert.True(body.velocity.y < -0.2f && body.angularVelocity > 10);
         Play.NoErrors();
     }
+
+    [Fact]
+    public void WeaponsFireHitAndForcefieldsAbsorb() {
+        Ship ship = FreshShipAt(new Vector2(100, 100));
+        Asteroid rock = Asteroid.SpawnAsteroid(new Vector2(100, 104), 3).GetComponent<Asteroid>();
+        Play.Do("frames 1", "key space down", "frames 60", "key space up");
+        Assert.True(rock.health < rock.maxHealth);
+        Object.Destroy(rock.gameObject);
+        Case box = Object.Instantiate(ResourceLoader.casePrefab, new Vector3(100, 105), Quaternion.identity).GetComponent<Case>();
+        Play.Do("frames 1", "press \"Canvas/Fire Button\"");
+        float fastest = 0;
+        for (int i = 0; i < 60; i++) {
+            float before = box.inner.transform.eulerAngles.z;
+            Play.Do("frames 1");
+            fastest = Mathf.Max(fastest, Mathf.Abs(Mathf.DeltaAngle(before, box.inner.transform.eulerAngles.z)));
+        }
+        Play.Do("release \"Canvas/Fire Button\"");
+        Assert.True(fastest > 10);
+        Object.Destroy(box.gameObject);
+
+        ship.MountPart(ResourceLoader.prefabPartBlock, new Vector2i(-1, 0), 0);
+        ship.MountPart(ResourceLoader.prefabPartBlock, new Vector2i(1, 0), 0);
+        ship.MountPart(ResourceLoader.prefabPartBattery, new Vector2i(0, -1), 0);
+        Fireable[] guns = {
+            ship.MountPart(ResourceLoader.prefabPartTurret, new Vector2i(-1, 1), 0).GetComponent<Fireable>(),
+            ship.MountPart(ResourceLoader.prefabPartShotgun, new Vector2i(1, 1), 0).GetComponent<Fireable>(),
+            ship.MountPart(ResourceLoader.prefabPartRailgun, new Vector2i(0, 1), 0).GetComponent<Fireable>()
+        };
+        GameObject target = Object.Instantiate(ResourceLoader.prefabShip, new Vector3(100, 108), Quaternion.identity);
+        target.AddComponent<AI>();
+        Ship enemy = target.GetComponent<Ship>();
+        enemy.MountPart(ResourceLoader.prefabPartCore, new Vector2i(0, 0), 0);
+        enemy.MountPart(ResourceLoader.prefabPartBattery, new Vector2i(0, 1), 0);
+        enemy.MountPart(ResourceLoader.prefabPartShield, new Vector2i(0, -1), 0);
+        Play.Do("frames 60", "key space down", "frames 3");
+        Assert.All(guns, gun => Assert.True(gun.lastFired > Time.time - 0.1f));
+        Assert.True(enemy.GetBatteryChargeData().x < 100);
+        Assert.True(ship.GetBatteryChargeData().x < 100);
+        Assert.All(enemy.parts.Values, part => Assert.Equal(part.maxHealth, part.health));
+        Play.Do("frames 120", "key space up");
+        Assert.True(enemy == null || enemy.parts.Values.Any(part => part.health < part.maxHealth));
+        Play.NoErrors();
+    }
+
+    [Fact]
+    public void DraggedPartsMountAndComeOffWithWhatHangsOnThem() {
+        Play.Start("demo");
+        Play.Do("frames 100");
+        Ship ship = Ship.local;
+        PartBase block = LoneParts().First(p => p is PartBlock && p.transform.position.x > 0);
+        Vector2 at = Camera.main.WorldToScreenPoint(block.transform.position);
+        string dbg = Play.Do($"touch 1 {at.x} {at.y}", "frames 1", "touch 1 700 360", "frames 60", "tree", "lift 1", "frames 2");
+        Assert.True(block == ship.GetPart(new Vector2i(1, 0)), at + dbg);
+        Assert.Same(block, ship.GetPart(new Vector2i(1, 0)));
+        PartBase other = LoneParts().First(p => p is PartBlock);
+        ship.MountPart(other.gameObject, new Vector2i(2, 0), 0);
+        at = Camera.main.WorldToScreenPoint(block.transform.position);
+        Play.Do($"touch 1 {at.x} {at.y}", "frames 1", "touch 1 1000 360", "frames 30");
+        Assert.True(block.GetIsLone() && other.GetIsLone());
+        Assert.Single(ship.parts);
+        Assert.True(block.GetComponent<Draggable>().isBeingDragged);
+        Play.Do("key space down", "frames 50", "key space up");
+        Assert.False(block.GetComponent<Draggable>().isBeingDragged);
+        Play.Do("lift 1", "frames 2");
+        Play.NoErrors();
+    }
+
+    [Fact]
+    public void EnemiesComeByBracketLockOnFireAndBreakUp() {
+        Ship ship = FreshShipAt(new Vector2(100, 100));
+        RandomSpawner.xp = 0;
+        Ship enemy = RandomSpawner.SpawnEnemy(new Vector2(100, 104)).GetComponent<Ship>();
+        AI ai = enemy.GetComponent<AI>();
+        Assert.False(ai.aggressive);
+        Assert.Contains(Blueprint.bpLevel1P, bp => bp.data.Length == enemy.parts.Count);
+        Assert.All(enemy.parts.Values, part => Assert.Equal(0, part.GetTier().level));
+        Play.Do("frames 30");
+        Assert.Null(ai.target);
+        ai.aggressive = true;
+        Play.Do("frames 30");
+        Assert.Same(ship.gameObject, ai.target);
+        Play.Do("frames 600");
+        Assert.Contains(enemy.parts.Values, part => part.GetComponent<Fireable>() != null && part.GetComponent<Fireable>().lastFired > 0);
+
+        int kills = Ship.kills, xp = RandomSpawner.xp, coins = CoinController.unabsorbedCash, parts = enemy.parts.Count;
+        Shoot(ship.core, enemy.core, 10000);
+        Play.Do("frames 1");
+        Assert.True(enemy == null);
+        Assert.Equal(kills + 1, Ship.kills);
+        Assert.Equal(xp + enemy.bounty, RandomSpawner.xp);
+        Assert.Equal(coins + enemy.bounty, CoinController.unabsorbedCash);
+        Assert.True(enemy.bounty > 0);
+        Assert.True(LoneParts().Length >= 5 + parts - 1);
+
+        RandomSpawner.xp = 50;
+        Ship wanderer = RandomSpawner.SpawnEnemy(new Vector2(80, 100)).GetComponent<Ship>();
+        Vector2 start = wanderer.transform.position;
+        for (int i = 0; i < 120 && Vector2.Distance(start, wanderer.transform.position) < 2; i++) Play.Do("frames 60");
+        Assert.True(Vector2.Distance(start, wanderer.transform.position) >= 2);
+        Play.NoErrors();
+    }
+
+    [Fact]
+    public void AsteroidsSpawnBreakSplitBurstCoinsAndReleaseTheirBuff() {
+        Ship ship = FreshShipAt(new Vector2(100, 100));
+        Play.Do("key w down", "frames 5", "key w up", "frames 120");
+        Assert.NotEmpty(Object.FindObjectsOfType<Asteroid>());
+        Asteroid rock = null;
+        for (int i = 0; i < 20 && (rock == null || rock.drop == null); i++) {
+            if (rock != null) Object.Destroy(rock.gameObject);
+            rock = Asteroid.SpawnAsteroid(new Vector2(100, 110), 3).GetComponent<Asteroid>();
+            Play.Do("frames 1");
+        }
+        Buff buff = rock.drop.GetComponent<Buff>();
+        Assert.Equal(RigidbodyType2D.Kinematic, buff.GetComponent<Rigidbody2D>().bodyType);
+        Vector2 where = rock.transform.position;
+        int coins = CoinController.unabsorbedCash;
+        Shoot(ship.core, rock, 1000);
+        Play.Do("frames 1");
+        Assert.True(rock == null);
+        Assert.Equal(coins + 6, CoinController.unabsorbedCash);
+        Assert.Equal(2, Object.FindObjectsOfType<Asteroid>().Count(a => a.GetSize() == 2 && Vector2.Distance(a.transform.position, where) < 2));
+        Assert.Equal(RigidbodyType2D.Dynamic, buff.GetComponent<Rigidbody2D>().bodyType);
+        Assert.True(buff.GetComponent<Draggable>().enabled);
+        Assert.Null(buff.asteroid);
+        Play.NoErrors();
+    }
+
+    [Fact]
+    public void CoinsFlyToTheWalletAndBecomeCash() {
+        Ship ship = FreshShipAt(new Vector2(100, 100));
+        CoinController.cash = 0;
+        CoinController.unabsorbedCash = 0;
+        CoinController.CreateBurst((Vector2)ship.transform.position + new Vector2(3, 0), 5);
+        Assert.Equal(5, GameObject.FindGameObjectsWithTag("Coin").Length);
+        Assert.Equal(5, CoinController.unabsorbedCash);
+        Play.Do("frames 40");
+        GameObject coin = GameObject.FindGameObjectsWithTag("Coin")[0];
+        float distance = Vector2.Distance(coin.transform.position, CoinController.GetTargetPos());
+        Play.Do("frames 30");
+        Assert.True(Vector2.Distance(coin.transform.position, CoinController.GetTargetPos()) < distance);
+        Play.Do("frames 60");
+        Assert.Empty(GameObject.FindGameObjectsWithTag("Coin"));
+        Assert.Equal(5, CoinController.cash);
+        Assert.Equal(0, CoinController.unabsorbedCash);
+        Assert.Equal("$5", Play.Do("text Canvas/Wallet").Trim());
+        Play.NoErrors();
+    }
+
+    [Fact]
+    public void BuffsFlyToAPlayerPartAndHealOrUpgradeIt() {
+        Ship ship = FreshShipAt(new Vector2(100, 100));
+        PartBase block = ship.MountPart(ResourceLoader.prefabPartBlock, new Vector2i(1, 0), 0);
+        Play.Do("frames 2");
+        ship.core.health = 40;
+        GameObject heal = Object.Instantiate(ResourceLoader.prefabHealthBuff, new Vector3(99.5f, 100), Quaternion.identity);
+        GameObject upgrade = Object.Instantiate(ResourceLoader.prefabUpgradeBuff, new Vector3(101.2f, 100), Quaternion.identity);
+        Play.Do("frames 2");
+        Assert.False(heal.activeSelf);
+        Assert.NotNull(Object.FindObjectOfType<BuffTransfer>());
+        Play.Do("frames 90");
+        Assert.Equal(ship.core.maxHealth, ship.core.health);
+        Assert.Equal(1, block.GetTier().level);
+        Assert.True(heal == null && upgrade == null);
+        Play.NoErrors();
+    }
 }

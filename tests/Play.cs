@@ -15,6 +15,8 @@ static class Play {
     /// <summary>Loads a scene; the saved game is deleted first unless keepGame.</summary>
     public static string Start(string scene, bool keepGame = false, string platform = "LinuxPlayer") {
         if (!keepGame) DeleteGame();
+        foreach (string key in new[] { "w", "a", "s", "d", "space", "up", "down" }) Input.SetKey(key, false);
+        for (int finger = 0; finger < 3; finger++) Input.LiftTouch(finger);
         errorsAtStart = Debug.errorCount;
         return Log(() => Host.Start(scene, DataDir, 1, platform));
     }
