@@ -1,4 +1,5 @@
 // Jobs of a game in the demo scene, each played through the host as a player would.
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -299,6 +300,147 @@ public class GameTests {
         Assert.Equal(ship.core.maxHealth, ship.core.health);
         Assert.Equal(1, block.GetTier().level);
         Assert.True(heal == null && upgrade == null);
+        Play.NoErrors();
+    }
+
+    const string CaseUIPath = "Canvas/Pause/Panel/Case UI/";
+
+    [Fact]
+    public void CasesSpawnOpenOnATapSpinRespinAndNeedPremiumToClaim() {
+        Ship ship = FreshShipAt(new Vector2(100, 100));
+        Play.Do("key w down", "frames 5", "key w up", "frames 120");
+        Assert.NotEmpty(Object.FindObjectsOfType<Case>());
+        Case box = Object.Instantiate(ResourceLoader.casePrefab, new Vector3(100, 104), Quaternion.identity).GetComponent<Case>();
+        Play.Do("frames 2");
+        Vector2 at = Camera.main.WorldToScreenPoint(box.transform.position);
+        Play.Do($"touch 1 {at.x} {at.y}", "frames 1", "lift 1", "frames 20");
+        Assert.True(PauseController.paused);
+        Assert.Equal(0f, Time.timeScale);
+        Assert.True(Play.Find(CaseUIPath + "Regular").activeInHierarchy);
+        Assert.Null(box.prize);
+
+        Play.Do("click \"" + CaseUIPath + "Regular/Spin Button\"", "frames 900");
+        Item first = box.prize;
+        Assert.NotNull(first);
+        Assert.True(Play.Find(CaseUIPath + "Prize Panel").activeSelf);
+        Assert.StartsWith("You found", Play.Do("text \"" + CaseUIPath + "Prize Panel/Header\""));
+        Assert.True(Play.Find(CaseUIPath + "Respin").activeSelf);
+        Assert.Contains("1 respin\n", Play.Do("text \"" + CaseUIPath + "Respin/Respin Text\""));
+
+        Play.Do("click \"" + CaseUIPath + "Prize Panel/Close Button\"", "click \"" + CaseUIPath + "Respin/Respin Button\"", "frames 900");
+        Assert.Equal(0, box.respins);
+        Assert.False(Play.Get<Button>(CaseUIPath + "Respin/Respin Button").interactable);
+        Play.Do("click \"" + CaseUIPath + "Respin/Respin Button\"", "frames 60");
+        Assert.Equal(0, box.respins);
+
+        Play.Do("click \"" + CaseUIPath + "Respin/Claim Button\"", "frames 2");
+        Assert.False(box.claimed);
+        Assert.True(Play.Find("Canvas/Pause/Notifications/Premium Only").activeInHierarchy);
+        Play.NoErrors();
+    }
+
+    const string ShopPath = "Canvas/Pause/Panel/Shop/";
+
+    static string Text(string path) { return Play.Do("text \"" + path + "\"").Trim(); }
+
+    [Fact]
+    public void ShopShowsPartsAndSellsWhatCashPremiumAndRoomAllow() {
+        Ship ship = FreshShipAt(new Vector2(100, 100));
+        CoinController.cash = 5;
+        Play.Do("click \"Canvas/Shop Button\"", "frames 5");
+        Assert.True(PauseController.paused);
+        Assert.Equal("Block", Text(ShopPath + "Details/Name"));
+        Play.Do("click \"" + ShopPath + "List/Railgun/Slot 2(Clone)\"");
+        Assert.Equal("Railgun", Text(ShopPath + "Details/Name"));
+        Assert.Equal("Tier 3", Text(ShopPath + "Details/Tier"));
+        Assert.Equal("high-speed turret", Text(ShopPath + "Details/Description"));
+        Assert.Equal("200", Text(ShopPath + "Details/HEALTH/Num"));
+        Assert.Equal(new[] { "DAMAGE", "SPEED", "SPREAD" }, Play.Find(ShopPath + "Details").GetComponentsInChildren<MeasureUI>().Skip(1).Select(m => m.name));
+        Assert.Equal("*requires battery", Text(ShopPath + "Details/Notes"));
+        Assert.Equal("$300", Text(ShopPath + "Cost"));
+        Assert.Equal("$5", Text(ShopPath + "Wallet"));
+        Assert.True(Play.Find(ShopPath + "List/Railgun/Slot 2(Clone)/Star").activeSelf);
+        Assert.False(Play.Find(ShopPath + "List/Railgun/Slot 0(Clone)/Star").activeSelf);
+
+        int turrets = LoneParts().Count(p => p is PartTurret);
+        Play.Do("click \"" + ShopPath + "List/Turret/Slot 0(Clone)\"", "click \"" + ShopPath + "Buy Button\"", "frames 2");
+        Assert.Equal(5, CoinController.cash);
+        CoinController.cash = 1000;
+        Play.Do("click \"" + ShopPath + "List/Turret/Slot 2(Clone)\"", "click \"" + ShopPath + "Buy Button\"", "frames 2");
+        Assert.Equal(1000, CoinController.cash);
+        Assert.True(Play.Find("Canvas/Pause/Notifications/Premium Only").activeInHierarchy);
+        Play.Do("click Canvas/Pause/Notifications");
+
+        Play.Do("click \"" + ShopPath + "List/Turret/Slot 0(Clone)\"", "click \"" + ShopPath + "Buy Button\"", "frames 10");
+        Assert.Equal(990, CoinController.cash);
+        Assert.Equal("$999", Text(ShopPath + "Wallet"));
+        PartBase bought = Assert.Single(LoneParts(), p => p is PartTurret && Vector2.Distance(p.transform.position, ship.transform.position) < 8);
+        Assert.Equal(turrets + 1, LoneParts().Count(p => p is PartTurret));
+        Play.Do("frames 240");
+        Assert.Equal("$990", Text(ShopPath + "Wallet"));
+        Assert.False(bought.isHidden);
+
+        GameObject crowd = new GameObject("Crowd");
+        crowd.layer = LayerMask.NameToLayer("Solid Bounding Circle");
+        crowd.transform.position = ship.transform.position;
+        crowd.AddComponent<CircleCollider2D>().radius = 20;
+        Play.Do("click \"" + ShopPath + "Buy Button\"", "frames 2");
+        Assert.Equal(990, CoinController.cash);
+        Assert.True(Play.Find("Canvas/Pause/Notifications/No Room").activeInHierarchy);
+        Play.NoErrors();
+    }
+
+    [Fact]
+    public void PauseStopsTimeAndAudioShowsThePanelAndSaves() {
+        Play.Start("demo");
+        Play.Do("frames 2");
+        string log = Play.Do("click \"" + PauseButton + "\"", "frames 15");
+        Assert.Contains("Game Saved", log);
+        Assert.Equal(0f, Time.timeScale);
+        Assert.True(AudioListener.pause);
+        Assert.True(Play.Find(Standard + "Resume Button").activeInHierarchy);
+        float time = Time.time;
+        Vector2 shipAt = Ship.local.transform.position;
+        Play.Do("key w down", "frames 30", "key w up");
+        Assert.Equal(time, Time.time);
+        Assert.Equal(shipAt, (Vector2)Ship.local.transform.position);
+        Play.Do("click \"" + Standard + "Resume Button\"", "frames 15");
+        Assert.Equal(1f, Time.timeScale);
+        Assert.False(AudioListener.pause);
+        Assert.False(Play.Find("Canvas/Pause/Panel").activeSelf);
+        Play.Do("click \"" + PauseButton + "\"", "click \"" + PauseButton + "\"");
+        Assert.Equal(1f, Time.timeScale);
+        Play.NoErrors();
+    }
+
+    [Fact]
+    public void DeathDeletesTheSaveShowsStatsAndAdThenPlayAgainOrMainMenu() {
+        Ship ship = FreshShipAt(new Vector2(100, 100));
+        Ship.kills = 3;
+        RandomSpawner.xp = 40;
+        CoinController.cash = 25;
+        Play.Do("apppause");
+        Assert.True(File.Exists(Path.Combine(Play.DataDir, "data", "game.dat")));
+        PartBase gun = PartBase.SpawnLonePart(ResourceLoader.prefabPartTurret, new Vector2(100, 103));
+        string log = Play.Log(() => Shoot(gun, ship.core, 10000));
+        Assert.Contains("Deleted game save", log);
+        Assert.Contains("Saving meta", log);
+        Assert.Contains("Interstitial ad shown", log);
+        Play.Do("frames 40");
+        Assert.Null(Ship.local);
+        Assert.False(File.Exists(Path.Combine(Play.DataDir, "data", "game.dat")));
+        Assert.True(Play.Find("Canvas/Death Screen").activeSelf);
+        Assert.StartsWith("3\n", Text("Canvas/Death Screen/Fields"));
+        Assert.Equal("Core", Text("Canvas/Death Screen/Best Part"));
+        Assert.Equal("$25", Text("Canvas/Death Screen/Wallet"));
+        Assert.Equal(25, new DatFile("meta.dat").GetInt("cash"));
+        Play.Do("click \"Canvas/Death Screen/Play Again Button\"", "frames 2");
+        Assert.Equal(0, Ship.kills);
+        Assert.Equal(0, RandomSpawner.xp);
+        Assert.Single(Ship.local.parts);
+        Shoot(PartBase.SpawnLonePart(ResourceLoader.prefabPartTurret, new Vector2(0, 3)), Ship.local.core, 10000);
+        Play.Do("frames 40", "click \"Canvas/Death Screen/Main Menu Button\"", "frames 2");
+        Assert.Equal("mainmenu", SceneManager.GetActiveScene().name);
         Play.NoErrors();
     }
 }

@@ -32,7 +32,8 @@ static class Play {
         return Log(() => { foreach (string command in commands) Host.Execute(command); });
     }
 
-    static string Log(Action action) {
+    /// <summary>Runs code of a test and returns what the game logged meanwhile.</summary>
+    public static string Log(Action action) {
         StringWriter log = new StringWriter();
         TextWriter old = Console.Out;
         Console.SetOut(log);
