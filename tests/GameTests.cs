@@ -187,13 +187,14 @@ public class GameTests {
         Ship ship = Ship.local;
         PartBase block = LoneParts().First(p => p is PartBlock && p.transform.position.x > 0);
         Vector2 at = Camera.main.WorldToScreenPoint(block.transform.position);
-        string dbg = Play.Do($"touch 1 {at.x} {at.y}", "frames 1", "touch 1 700 360", "frames 60", "tree", "lift 1", "frames 2");
-        Assert.True(block == ship.GetPart(new Vector2i(1, 0)), at + dbg);
+        Vector2 joint = Camera.main.WorldToScreenPoint(new Vector3(1.2f, 0));
+        Play.Do($"touch 1 {at.x} {at.y}", "frames 1", $"touch 1 {joint.x} {joint.y}", "frames 60", "lift 1", "frames 60");
         Assert.Same(block, ship.GetPart(new Vector2i(1, 0)));
         PartBase other = LoneParts().First(p => p is PartBlock);
         ship.MountPart(other.gameObject, new Vector2i(2, 0), 0);
         at = Camera.main.WorldToScreenPoint(block.transform.position);
-        Play.Do($"touch 1 {at.x} {at.y}", "frames 1", "touch 1 1000 360", "frames 30");
+        Vector2 away = Camera.main.WorldToScreenPoint(new Vector3(8, 0));
+        Play.Do($"touch 1 {at.x} {at.y}", "frames 1", $"touch 1 {away.x} {away.y}", "frames 30");
         Assert.True(block.GetIsLone() && other.GetIsLone());
         Assert.Single(ship.parts);
         Assert.True(block.GetComponent<Draggable>().isBeingDragged);
@@ -207,6 +208,7 @@ public class GameTests {
     public void EnemiesComeByBracketLockOnFireAndBreakUp() {
         Ship ship = FreshShipAt(new Vector2(100, 100));
         RandomSpawner.xp = 0;
+        RandomSpawner.xpHighScore = 0;
         Ship enemy = RandomSpawner.SpawnEnemy(new Vector2(100, 104)).GetComponent<Ship>();
         AI ai = enemy.GetComponent<AI>();
         Assert.False(ai.aggressive);
@@ -376,8 +378,12 @@ public class GameTests {
         Assert.Equal("$999", Text(ShopPath + "Wallet"));
         PartBase bought = Assert.Single(LoneParts(), p => p is PartTurret && Vector2.Distance(p.transform.position, ship.transform.position) < 8);
         Assert.Equal(turrets + 1, LoneParts().Count(p => p is PartTurret));
-        Play.Do("frames 240");
+        Assert.True(bought.isHidden);
+        Play.Do("frames 75");
+        Assert.Equal(0f, Play.Get<CanvasGroup>(ShopPath + "Overlay").alpha);
+        Play.Do("frames 165");
         Assert.Equal("$990", Text(ShopPath + "Wallet"));
+        Assert.Equal(1f, Play.Get<CanvasGroup>(ShopPath + "Overlay").alpha);
         Assert.False(bought.isHidden);
 
         GameObject crowd = new GameObject("Crowd");
@@ -441,6 +447,87 @@ public class GameTests {
         Shoot(PartBase.SpawnLonePart(ResourceLoader.prefabPartTurret, new Vector2(0, 3)), Ship.local.core, 10000);
         Play.Do("frames 40", "click \"Canvas/Death Screen/Main Menu Button\"", "frames 2");
         Assert.Equal("mainmenu", SceneManager.GetActiveScene().name);
+        Play.NoErrors();
+    }
+
+    static bool Playing(string clip) { return Object.FindObjectsOfType<AudioSource>().Any(s => s.isPlaying && s.clip.name == clip); }
+
+    [Fact]
+    public void HudShowsBatteryHurtAndWarningsRadarBeepsAndTheCameraChases() {
+        Ship ship = FreshShipAt(new Vector2(100, 100));
+        SaveLoad.fieldNumPartsConnectedThisGame = 0;
+        PartBase.SpawnLonePart(ResourceLoader.prefabPartBlock, new Vector2(103, 100));
+        Play.Do("frames 2");
+        Assert.NotNull(Object.FindObjectOfType<TipDrag>());
+        Assert.False(Play.Find("Canvas/Battery").activeSelf);
+        ship.MountPart(ResourceLoader.prefabPartRailgun, new Vector2i(0, 1), 0);
+        Play.Do("frames 2");
+        Assert.Equal("NO BATTERY\nFOR RAILGUN", Text("Canvas/Battery Required/Label"));
+        ship.MountPart(ResourceLoader.prefabPartBattery, new Vector2i(0, -1), 0);
+        Play.Do("frames 2");
+        ship.SetBatteryCharge(25);
+        Play.Do("frames 2");
+        Assert.False(Play.Find("Canvas/Battery Required/Label").activeSelf);
+        Assert.True(Play.Find("Canvas/Battery").activeSelf);
+        Assert.Equal(0.75f, Play.Get<RawImage>("Canvas/Battery/Fill").uvRect.x, 2);
+        Assert.Equal(0f, Play.Get<Image>("Canvas/Hurt Overlay").color.a);
+        ship.core.health = 20;
+        Play.Do("frames 60");
+        Assert.True(Play.Get<Image>("Canvas/Hurt Overlay").color.a > 0.1f);
+
+        RandomSpawner.SpawnEnemy(new Vector2(120, 100));
+        bool beeped = false;
+        for (int i = 0; i < 900 && !beeped; i++) {
+            Play.Do("frames 1");
+            beeped = Playing("radar beep");
+        }
+        Assert.True(beeped);
+
+        ChaseCam cam = Main.instance.GetComponent<ChaseCam>();
+        SaveLoad.metaFile.SetFloat("optionZoom", 0);
+        float size = Camera.main.orthographicSize;
+        Play.Do("key w down", "frames 90", "key w up");
+        Assert.True(Camera.main.orthographicSize > size + 0.5f);
+        Assert.True(Vector2.Distance(Camera.main.transform.position, ship.transform.position) < 3);
+        cam.Shake(new Vector2(0, 1));
+        Play.Do("frames 2");
+        Assert.True(cam.shakePos.magnitude > 0.01f);
+        Vector2 peekAt = (Vector2)ship.transform.position + new Vector2(10, 0);
+        cam.Peek(peekAt, 4, 0.5f, 0.5f);
+        Play.Do("frames 45");
+        Assert.True(Vector2.Distance(Camera.main.transform.position, peekAt) < 0.5f);
+        Assert.Equal(4f, Camera.main.orthographicSize, 1);
+        foreach (BackgroundMover mover in Object.FindObjectsOfType<BackgroundMover>()) {
+            Assert.True(Vector2.Distance(mover.transform.position, Camera.main.transform.position) < 30);
+        }
+        Play.NoErrors();
+    }
+
+    [Fact]
+    public void EditorDebugKeysSpawnAndGive() {
+        Play.Start("demo", platform: "WindowsEditor");
+        Play.Do("frames 2", "mouse 900 500");
+        Vector2 mouse = Camera.main.ScreenToWorldPoint(new Vector3(900, 500));
+        string Key(string key) { return Play.Do($"key {key} down", "frames 1", $"key {key} up"); }
+        foreach (int size in new[] { 1, 2, 3 }) {
+            Key(size == 1 ? "z" : size == 2 ? "x" : "c");
+            Assert.Contains(Object.FindObjectsOfType<Asteroid>(), a => a.GetSize() == size && Vector2.Distance(a.transform.position, mouse) < 0.5f);
+        }
+        Assert.Contains("Bounding Circle", Key("l"));
+        Key("e");
+        Assert.Contains(Object.FindObjectsOfType<Ship>(), s => !s.isPlayer && Vector2.Distance(s.transform.position, mouse) < 0.5f);
+        int coins = GameObject.FindGameObjectsWithTag("Coin").Length;
+        Key("q");
+        Assert.Equal(coins + 10, GameObject.FindGameObjectsWithTag("Coin").Length);
+        int xp = RandomSpawner.xp;
+        Key("p");
+        Assert.Equal(xp + 100, RandomSpawner.xp);
+        Key("g");
+        Key("h");
+        Key("i");
+        Assert.NotNull(Object.FindObjectOfType<TipDrag>());
+        Assert.NotNull(Object.FindObjectOfType<TipTouch>());
+        Assert.NotNull(Play.Find("Canvas/Tips").GetComponentInChildren<TipUITouch>());
         Play.NoErrors();
     }
 }

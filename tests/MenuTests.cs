@@ -27,24 +27,29 @@ public class MenuTests {
 
     [Fact]
     public void OptionsSaveToMetaLoadBackAndZoomTheCamera() {
-        Play.Start("mainmenu");
-        Play.Do("click \"Canvas/Options Button\"", "frames 40", "slide \"Canvas/Options/Zoom Slider\" 0",
-            "click \"Canvas/Options/Close Button\"", "frames 40", "click \"Canvas/Play Button\"", "frames 200");
-        float plainSize = Camera.main.orthographicSize;
-        Play.Start("mainmenu");
-        Play.Do("click \"Canvas/Options Button\"", "frames 40", "slide \"Canvas/Options/Zoom Slider\" 0.5",
-            "slide \"Canvas/Options/Difficulty Slider\" 0.8", "click \"Canvas/Options/Close Button\"", "frames 40");
-        Assert.Equal(0.5f, Meta().GetFloat("optionZoom"));
-        Assert.Equal(0.8f, Meta().GetFloat("optionDifficulty"));
-        Assert.Equal(Mathf.Lerp(0.15f, 0.3f, RandomSpawner.xpHighScore / 2000f) * 1.4f, Main.difficulty, 4);
-        Play.Start("mainmenu");
-        Play.Do("click \"Canvas/Options Button\"", "frames 40");
-        Assert.Equal(0.5f, Play.Get<Slider>("Canvas/Options/Zoom Slider").value);
-        Assert.Equal(0.8f, Play.Get<Slider>("Canvas/Options/Difficulty Slider").value);
-        Play.Do("click \"Canvas/Options/Close Button\"", "frames 40", "click \"Canvas/Play Button\"", "frames 200");
-        Assert.Equal(plainSize * 1.5f, Camera.main.orthographicSize, 1);
-        Play.Do("slide \"Canvas/Pause/Panel/Standard Buttons/Options/Zoom Slider\" 0");
-        Play.NoErrors();
+        try {
+            Play.Start("mainmenu");
+            Play.Do("click \"Canvas/Options Button\"", "frames 40", "slide \"Canvas/Options/Zoom Slider\" 0",
+                "click \"Canvas/Options/Close Button\"", "frames 40", "click \"Canvas/Play Button\"", "frames 200");
+            float plainSize = Camera.main.orthographicSize;
+            Play.Start("mainmenu");
+            Play.Do("click \"Canvas/Options Button\"", "frames 40", "slide \"Canvas/Options/Zoom Slider\" 0.5",
+                "slide \"Canvas/Options/Difficulty Slider\" 0.8", "click \"Canvas/Options/Close Button\"", "frames 40");
+            Assert.Equal(0.5f, Meta().GetFloat("optionZoom"));
+            Assert.Equal(0.8f, Meta().GetFloat("optionDifficulty"));
+            Assert.Equal(Mathf.Lerp(0.15f, 0.3f, RandomSpawner.xpHighScore / 2000f) * 1.4f, Main.difficulty, 4);
+            Play.Start("mainmenu");
+            Play.Do("click \"Canvas/Options Button\"", "frames 40");
+            Assert.Equal(0.5f, Play.Get<Slider>("Canvas/Options/Zoom Slider").value);
+            Assert.Equal(0.8f, Play.Get<Slider>("Canvas/Options/Difficulty Slider").value);
+            Play.Do("click \"Canvas/Options/Close Button\"", "frames 40", "click \"Canvas/Play Button\"", "frames 200");
+            Assert.Equal(plainSize * 1.5f, Camera.main.orthographicSize, 1);
+            Play.NoErrors();
+        } finally {
+            SaveLoad.metaFile.ClearValue("optionZoom");
+            SaveLoad.metaFile.ClearValue("optionDifficulty");
+            SaveLoad.metaFile.Flush();
+        }
     }
 
     [Fact]
@@ -78,12 +83,12 @@ public class MenuTests {
         InAppPurchases store = Object.FindObjectOfType<InAppPurchases>();
         int cash = CoinController.cash;
         try {
-            store.ProcessPurchase(new PurchaseEventArgs(new Product(new ProductDefinition("premium", ProductType.NonConsumable), true)));
-            Play.Do("frames 2");
-            Button premium = Play.Get<Button>("Canvas/Buy Premium Button");
-            Assert.False(premium.interactable);
-            Assert.Equal("Premium\nPurchased", premium.GetComponent<Text>().text);
-            Assert.Equal(cash + 10000, CoinController.cash);
+                store.ProcessPurchase(new PurchaseEventArgs(new Product(new ProductDefinition("premium", ProductType.NonConsumable), true)));
+                Play.Do("frames 2");
+                Button premium = Play.Get<Button>("Canvas/Buy Premium Button");
+                Assert.False(premium.interactable);
+                Assert.Equal("Premium\nPurchased", premium.GetComponent<Text>().text);
+                Assert.Equal(cash + 10000, CoinController.cash);
         } finally {
             InAppPurchases.hasBoughtPremium = false;
             CoinController.cash = cash;
