@@ -144,7 +144,7 @@ public class Ship : MonoBehaviour
 			{
 				PartBase partBase = this.parts[b];
 				GameObject gameObject = partBase.gameObject;
-				int num2 = Util.Mod(num - partBase.rot, 4);
+				int num2 = Util.Mod(num + 2 - partBase.rot, 4);
 				if (partBase.GetJoints()[num2])
 				{
 					flag = true;

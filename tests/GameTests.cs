@@ -223,7 +223,7 @@ public class GameTests {
         Assert.Contains(enemy.parts.Values, part => part.GetComponent<Fireable>() != null && part.GetComponent<Fireable>().lastFired > 0);
 
         int kills = Ship.kills, xp = RandomSpawner.xp, coins = CoinController.unabsorbedCash, parts = enemy.parts.Count;
-        Shoot(ship.core, enemy.core, 10000);
+        enemy.core.Damage(10000, new RaycastHit2D(), Vector2.up, ship);
         Play.Do("frames 1");
         Assert.True(enemy == null);
         Assert.Equal(kills + 1, Ship.kills);
@@ -519,7 +519,7 @@ public class GameTests {
         int coins = GameObject.FindGameObjectsWithTag("Coin").Length;
         Key("q");
         Assert.Equal(coins + 10, GameObject.FindGameObjectsWithTag("Coin").Length);
-        int xp = RandomSpawner.xp;
+        int xp = RandomSpawner.xpHighScore = RandomSpawner.xp;
         Key("p");
         Assert.Equal(xp + 100, RandomSpawner.xp);
         Key("g");
