@@ -1,7 +1,7 @@
 /*
  * Runs a breakable rock whose size, 1 to 3, sets its health, explosion sound and how it splits.
  * SpawnAsteroid picks a prefab for the size, instantiates it and calls Initialize before Start
- * runs, and with DROP_FREQUENCY puts a random buff inside it; Start then copies drag and physics material from the ship prefab. Damage lowers health
+ * runs; Start then copies drag and physics material from the ship prefab. Damage lowers health
  * and, at zero, frees the carried drop through Buff.OnBrokenOut, plays effects, splits into two
  * rocks one size smaller and bursts coins. Update tints the sprite from remaining health and the
  * last hit time.
@@ -146,11 +146,6 @@ public class Asteroid : MonoBehaviour
 	 * size: 1 = small, 2 = medium, 3 = large.
 	 * skinID: (Optional) The ID skin the asteroid should use.
 	 */
-	public static GameObject SpawnAsteroid(Vector2 pos, AsteroidType type)
-	{
-		return SpawnAsteroid(pos, (int)type);
-	}
-
 	public static GameObject SpawnAsteroid(Vector2 pos, int size, int skinID = -1)
 	{
 		GameObject[] tiers;
@@ -185,6 +180,7 @@ public class Asteroid : MonoBehaviour
 		// new rock.
 		asteroidCodeNew.Initialize(size);
 
+		// The buff sits inside the rock until Damage breaks it out.
 		if (Random.value < DROP_FREQUENCY)
 		{
 			GameObject buff = Instantiate(Util.PickRandomly(ResourceLoader.prefabBuffs), pos, Quaternion.identity);
@@ -192,5 +188,10 @@ public class Asteroid : MonoBehaviour
 		}
 
 		return asteroidObjectNew;
+	}
+
+	public static GameObject SpawnAsteroid(Vector2 pos, AsteroidType type)
+	{
+		return SpawnAsteroid(pos, (int)type);
 	}
 }

@@ -263,6 +263,11 @@ public class GameTests {
         Assert.Equal(RigidbodyType2D.Dynamic, buff.GetComponent<Rigidbody2D>().bodyType);
         Assert.True(buff.GetComponent<Draggable>().enabled);
         Assert.Null(buff.asteroid);
+        ship.core.health = 50;
+        buff.GetComponent<Rigidbody2D>().position = ship.core.transform.position;
+        Play.Do("frames 90");
+        Assert.True(buff == null);
+        Assert.True(ship.core.health == ship.core.maxHealth || ship.core.GetTier().level == 1);
         Play.NoErrors();
     }
 

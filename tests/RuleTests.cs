@@ -1,9 +1,12 @@
 // The rules the jobs rest on: saving formats, mounting, batteries, blueprints and spawning, XP,
 // angles, audio pool and pause marks, case prizes, and the physics the game's code relies on.
+using System;
 using System.IO;
+using System.Reflection;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using Object = UnityEngine.Object;
 
 public class RuleTests {
     [Fact]
@@ -282,7 +285,7 @@ public class RuleTests {
         Rigidbody2D body = ship.GetComponent<Rigidbody2D>();
         Play.Do("key w down", "frames 20", "key w up");
         Assert.True(body.velocity.y > 1);
-        Assert.True(Mathf.Abs(body.angularVelocity) > 5);
+        Assert.True(Mathf.Abs(Util.FixEulerAng(body.rotation)) > 2);
         float speed = body.velocity.magnitude;
         Play.Do("frames 60");
         Assert.True(body.velocity.magnitude < speed * 0.5f);
@@ -299,6 +302,24 @@ public class RuleTests {
         Assert.False(RandomSpawner.GetSpawnPos(out Vector2 taken, new Vector2(50, 0), 20, 1f, 0f, 0.5f));
         Assert.True(RandomSpawner.GetSpawnPos(out Vector2 free, new Vector2(-60, 60), 20, 1f, 3f, 4f));
         Assert.InRange(Vector2.Distance(free, new Vector2(-60, 60)), 3f, 4f);
+        Play.NoErrors();
+    }
+
+    [Fact]
+    public void EveryResourceLoadsAndTheDemoSpawnsEnemiesAsteroidsAndCases() {
+        Play.Start("demo");
+        foreach (FieldInfo field in typeof(ResourceLoader).GetFields(BindingFlags.Public | BindingFlags.Static)) {
+            object value = field.GetValue(null);
+            foreach (object asset in value is Array array ? array.Cast<object>() : new[] { value }) {
+                Assert.True(asset as Object != null, field.Name);
+            }
+        }
+        Play.Do("key w down", "frames 10", "key w up", "frames 600");
+        Ship[] enemies = Object.FindObjectsOfType<Ship>().Where(s => !s.isPlayer).ToArray();
+        Assert.NotEmpty(enemies);
+        Assert.All(enemies, e => Assert.Contains(Blueprint.bpLevel1P, bp => bp.data.Length == e.parts.Count));
+        Assert.NotEmpty(Object.FindObjectsOfType<Asteroid>());
+        Assert.NotEmpty(Object.FindObjectsOfType<Case>());
         Play.NoErrors();
     }
 }
