@@ -177,14 +177,14 @@ namespace GameHost {
             main.deathScreen = deathScreen;
         }
 
-        static readonly (string title, string prefab, string icon, int[] prices)[] shopParts = {
-            ("Block", "Rig/Block", "Icons/Block Icon", new[] { 5, 25, 80, 250, 800 }),
-            ("Thruster", "Rig/Thruster", "Icons/Thruster Icon", new[] { 10, 40, 120, 350, 1000 }),
-            ("Turret", "Rig/Turret", "Icons/Turret Icon", new[] { 10, 40, 120, 350, 1000 }),
-            ("Battery", "Rig/Battery", "Icons/Battery Icon", new[] { 15, 60, 180, 500, 1500 }),
-            ("ForceField", "Rig/Shield", "Icons/Shield Icon", new[] { 20, 80, 250, 700, 2000 }),
-            ("Shotgun", "Rig/Shotgun", "Icons/Shotgun Icon", new[] { 20, 80, 250, 700, 2000 }),
-            ("Railgun", "Rig/Railgun", "Icons/Railgun Icon", new[] { 25, 100, 300, 900, 2500 })
+        static readonly (string title, string prefab, string icon, int[] prices, string nonPremiumTiers)[] shopParts = {
+            ("Block", "Rig/Block", "Icons/Block Icon", new[] { 5, 25, 80, 250, 800 }, "01"),
+            ("Thruster", "Rig/Thruster", "Icons/Thruster Icon", new[] { 10, 40, 120, 350, 1000 }, "01"),
+            ("Turret", "Rig/Turret", "Icons/Turret Icon", new[] { 10, 40, 120, 350, 1000 }, "0"),
+            ("Battery", "Rig/Battery", "Icons/Battery Icon", new[] { 15, 60, 180, 500, 1500 }, "0"),
+            ("ForceField", "Rig/Shield", "Icons/Shield Icon", new[] { 20, 80, 250, 700, 2000 }, "0"),
+            ("Shotgun", "Rig/Shotgun", "Icons/Shotgun Icon", new[] { 20, 80, 250, 700, 2000 }, "0"),
+            ("Railgun", "Rig/Railgun", "Icons/Railgun Icon", new[] { 25, 100, 300, 900, 2500 }, "0")
         };
 
         static DisplayUpdator ShopPanelUI(Transform parent, PauseController pauseController, Main main, GameObject noRoom, GameObject premiumOnly, GameObject notifications) {
@@ -226,6 +226,7 @@ namespace GameHost {
                 shopPanel.prefab = Resources.Load<GameObject>(shopParts[i].prefab);
                 shopPanel.iconPrefab = Resources.Load<GameObject>(shopParts[i].icon);
                 shopPanel.prices = shopParts[i].prices;
+                shopPanel.nonPremiumTiers = shopParts[i].nonPremiumTiers;
                 if (i == 0) {
                     filler.template = shopPanel;
                     shopPanel.panelText = Label("Title", shopPanel.transform, -290, 0, 120, 40, "");

@@ -53,7 +53,7 @@ public class RuleTests {
         stream.Write(Enumerable.Range(1, 10).Select(i => (byte)i).ToArray(), 0, 10);
         stream.Position = 62;
         byte[] back = new byte[4];
-        stream.Read(back, 0, 4);
+        Assert.Equal(4, stream.Read(back, 0, 4));
         Assert.Equal(new byte[] { 3, 4, 5, 6 }, back);
         stream.Position = 70;
         Assert.Equal(70, stream.FlushAndReturn().Length);
