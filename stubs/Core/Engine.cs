@@ -155,7 +155,7 @@ namespace UnityEngine {
             Time.BeginFrame(FrameTime);
             Input.BeginFrame();
             StartPending();
-            while (Time.fixedTimeInternal + Time.fixedDeltaTime <= Time.timeInternal + 1e-5f) {
+            while (Time.fixedTimeInternal + Time.fixedDeltaTime <= Time.timeInternal) {
                 Time.BeginFixedStep();
                 Update("FixedUpdate");
                 Physics2D.Step(Time.fixedDeltaTime);
