@@ -11,11 +11,6 @@ namespace GoogleMobileAds.Api {
     }
 
     public class AdSize {
-        public static readonly AdSize Banner = new AdSize(320, 50);
-        public static readonly AdSize MediumRectangle = new AdSize(300, 250);
-        public static readonly AdSize IABBanner = new AdSize(468, 60);
-        public static readonly AdSize Leaderboard = new AdSize(728, 90);
-
         public AdSize(int width, int height) {
             this.width = width;
             this.height = height;
@@ -26,6 +21,5 @@ namespace GoogleMobileAds.Api {
     }
 
     public class CustomNativeEventArgs : EventArgs {
-        public object nativeAd { get; set; }
     }
 }

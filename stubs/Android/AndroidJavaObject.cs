@@ -48,8 +48,6 @@ namespace UnityEngine {
 
         public void Call(string methodName, params object[] args) { Record(methodName, args); }
         public T Call<T>(string methodName, params object[] args) { Record(methodName, args); return Answer<T>(); }
-        public void CallStatic(string methodName, params object[] args) { Record(methodName, args); }
-        public T CallStatic<T>(string methodName, params object[] args) { Record(methodName, args); return Answer<T>(); }
 
         public T Get<T>(string fieldName) { Record(fieldName, null); return Read<T>(fields, fieldName); }
         public void Set<T>(string fieldName, T val) { Record(fieldName, new object[] { val }); fields[fieldName] = val; }

@@ -11,11 +11,8 @@ namespace UnityEngine {
         public static bool isEditor {
             get { return platform == RuntimePlatform.WindowsEditor || platform == RuntimePlatform.OSXEditor || platform == RuntimePlatform.LinuxEditor; }
         }
-        public static bool isPlaying { get { return true; } }
         public static string persistentDataPath { get; set; } = Path.Combine(Path.GetTempPath(), "game-data");
         public static string streamingAssetsPath { get { return Path.Combine(AppContext.BaseDirectory, "StreamingAssets"); } }
-        public static string dataPath { get { return AppContext.BaseDirectory; } }
-        public static int targetFrameRate { get; set; } = -1;
     }
 
     public static class Screen {

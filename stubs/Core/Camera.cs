@@ -3,13 +3,9 @@
 namespace UnityEngine {
     public class Camera : Behaviour {
         [SerializeField] float m_OrthographicSize = 5f;
-        [SerializeField] bool m_Orthographic = true;
-        [SerializeField] Color m_BackgroundColor = Color.black;
         [SerializeField] RenderTexture m_TargetTexture;
 
         public float orthographicSize { get { return m_OrthographicSize; } set { m_OrthographicSize = value; } }
-        public bool orthographic { get { return m_Orthographic; } set { m_Orthographic = value; } }
-        public Color backgroundColor { get { return m_BackgroundColor; } set { m_BackgroundColor = value; } }
         public RenderTexture targetTexture { get { return m_TargetTexture; } set { m_TargetTexture = value; } }
         public float aspect { get { return (float)Screen.width / Screen.height; } }
 

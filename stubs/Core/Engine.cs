@@ -20,8 +20,6 @@ namespace UnityEngine {
         internal static string pendingScene;
         internal static readonly List<AsyncOperation> pendingAsync = new List<AsyncOperation>();
 
-        public static int frameCount { get; private set; }
-
         internal static IEnumerable<GameObject> SceneObjects() { return objects; }
 
         /// <summary>Root objects of the scene, those kept across loads included, in creation order.</summary>
@@ -176,7 +174,6 @@ namespace UnityEngine {
             AudioSource.AdvanceAll(FrameTime);
             EndOfFrame();
             Input.EndFrame();
-            frameCount++;
         }
 
         static void EndOfFrame() {
@@ -223,10 +220,6 @@ namespace UnityEngine {
             coroutines.Add(co);
             Step(co);
             return co;
-        }
-
-        internal static void StopCoroutines(MonoBehaviour owner) {
-            coroutines.RemoveAll(co => co.owner == (object)owner);
         }
 
         static void Step(Coroutine co) {

@@ -118,11 +118,5 @@ namespace UnityEngine {
             }
             return list.ToArray();
         }
-        public static GameObject Find(string name) {
-            foreach (GameObject go in Engine.SceneObjects()) {
-                if (go.name == name && go.activeInHierarchy) return go;
-            }
-            return null;
-        }
     }
 }

@@ -3,7 +3,7 @@
 using System.Collections.Generic;
 
 namespace UnityEngine {
-    public enum KeyCode { None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32, A = 97, D = 100, S = 115, W = 119, UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276 }
+    public enum KeyCode { None = 0, UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276 }
     public enum TouchPhase { Began = 0, Moved = 1, Stationary = 2, Ended = 3, Canceled = 4 }
     public enum TouchType { Direct = 0, Indirect = 1, Stylus = 2 }
 
@@ -34,7 +34,6 @@ namespace UnityEngine {
 
         public static Vector3 mousePosition { get; private set; }
         public static Touch[] touches { get { return (Touch[])touchArray.Clone(); } }
-        public static int touchCount { get { return touchArray.Length; } }
 
         static string Name(KeyCode key) {
             switch (key) {
@@ -52,7 +51,6 @@ namespace UnityEngine {
         public static bool GetKeyDown(string name) { return pressed.Contains(name); }
         public static bool GetKeyDown(KeyCode key) { return GetKeyDown(Name(key)); }
         public static bool GetKeyUp(string name) { return released.Contains(name); }
-        public static bool GetKeyUp(KeyCode key) { return GetKeyUp(Name(key)); }
         public static bool GetMouseButton(int button) { return GetKey(Mouse(button)); }
         public static bool GetMouseButtonDown(int button) { return GetKeyDown(Mouse(button)); }
         public static bool GetMouseButtonUp(int button) { return GetKeyUp(Mouse(button)); }

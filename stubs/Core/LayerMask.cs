@@ -33,11 +33,6 @@ namespace UnityEngine {
             return -1;
         }
 
-        public static string LayerToName(int layer) {
-            Load();
-            return layers.TryGetValue(layer, out string name) ? name : "";
-        }
-
         public static int GetMask(params string[] layerNames) {
             int mask = 0;
             foreach (string name in layerNames) {

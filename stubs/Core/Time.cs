@@ -12,9 +12,7 @@ namespace UnityEngine {
         public static float unscaledDeltaTime { get; private set; }
         public static float realtimeSinceStartup { get { return unscaledTime; } }
         public static float time { get { return inFixedStep ? fixedTimeInternal : timeInternal; } }
-        public static float fixedTime { get { return fixedTimeInternal; } }
         public static float deltaTime { get { return inFixedStep ? fixedDeltaTime : scaledDelta; } }
-        public static int frameCount { get { return Engine.frameCount; } }
 
         internal static void BeginFrame(float dt) {
             frameDelta = dt;

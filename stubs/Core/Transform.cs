@@ -31,13 +31,11 @@ namespace UnityEngine {
         }
         public Vector3 up { get { return rotation * Vector3.up; } }
         public Vector3 right { get { return rotation * Vector3.right; } }
-        public Vector3 forward { get { return rotation * Vector3.forward; } }
 
         public Vector3 TransformPoint(Vector3 p) {
             Vector3 result = m_LocalRotation * Vector3.Scale(m_LocalScale, p) + m_LocalPosition;
             return parentInternal == null ? result : parentInternal.TransformPoint(result);
         }
-        public Vector3 TransformPoint(float x, float y, float z) { return TransformPoint(new Vector3(x, y, z)); }
         public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
         public Vector3 TransformVector(Vector3 v) { return TransformPoint(v) - TransformPoint(Vector3.zero); }
         public Vector3 InverseTransformPoint(Vector3 p) {
@@ -45,7 +43,6 @@ namespace UnityEngine {
             Vector3 v = Quaternion.Inverse(m_LocalRotation) * (p - m_LocalPosition);
             return new Vector3(Divide(v.x, m_LocalScale.x), Divide(v.y, m_LocalScale.y), Divide(v.z, m_LocalScale.z));
         }
-        public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
         static float Divide(float a, float b) { return b == 0 ? 0 : a / b; }
 
         public Transform parent { get { return parentInternal; } set { SetParent(value); } }
@@ -90,7 +87,6 @@ namespace UnityEngine {
             return t;
         }
 
-        public int GetSiblingIndex() { return parentInternal == null ? 0 : parentInternal.children.IndexOf(this); }
         public void SetSiblingIndex(int index) {
             if (parentInternal == null) return;
             List<Transform> list = parentInternal.children;
@@ -99,10 +95,6 @@ namespace UnityEngine {
         }
         public void SetAsFirstSibling() { SetSiblingIndex(0); }
         public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
-        public bool IsChildOf(Transform p) {
-            for (Transform t = this; t != null; t = t.parentInternal) if (t == p) return true;
-            return false;
-        }
 
         public IEnumerator GetEnumerator() { return new List<Transform>(children).GetEnumerator(); }
     }

@@ -59,12 +59,6 @@ namespace UnityEngine {
             return linearVelocity + new Vector2(-w * r.y, w * r.x);
         }
 
-        public void AddForce(Vector2 force, ForceMode2D mode = ForceMode2D.Force) {
-            if (m_BodyType != RigidbodyType2D.Dynamic) return;
-            if (mode == ForceMode2D.Force) pendingForce += force;
-            else linearVelocity += force / Shape().mass;
-        }
-
         public void AddForceAtPosition(Vector2 force, Vector2 position, ForceMode2D mode = ForceMode2D.Force) {
             if (m_BodyType != RigidbodyType2D.Dynamic) return;
             MassData m = Shape();

@@ -16,12 +16,9 @@ namespace UnityEngine {
     }
 
     public static class Graphics {
-        // Meshes passed to DrawMeshNow since the program started (nothing is drawn).
-        public static int meshesDrawn { get; private set; }
-
+        // Nothing is drawn.
         public static void DrawMeshNow(Mesh mesh, Vector3 position, Quaternion rotation) {
             if (mesh == null) throw new System.ArgumentNullException("mesh");
-            meshesDrawn++;
         }
     }
 

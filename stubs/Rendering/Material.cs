@@ -62,6 +62,5 @@ namespace UnityEngine {
         public float GetFloat(int nameID) { return floats.TryGetValue(nameID, out float v) ? v : 0f; }
 
         public void SetTextureOffset(string name, Vector2 value) { offsets[Shader.PropertyToID(name)] = value; }
-        public Vector2 GetTextureOffset(string name) { return offsets.TryGetValue(Shader.PropertyToID(name), out Vector2 v) ? v : Vector2.zero; }
     }
 }

@@ -17,7 +17,6 @@ namespace UnityEngine.SceneManagement {
 
     public struct Scene {
         public string name { get; internal set; }
-        public bool isLoaded { get { return true; } }
 
         public GameObject[] GetRootGameObjects() {
             List<GameObject> roots = new List<GameObject>();

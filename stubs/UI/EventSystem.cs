@@ -11,8 +11,8 @@
 //                                 not yet hovered get OnPointerEnter (each object, not only the first).
 //   PointerEvents.Exit(target)  - the pointer leaves target for empty space: if target or anything
 //                                 below it is hovered, every hovered object gets OnPointerExit.
-// Each returns whether some handler received its event (Click: whether a click handler did); Reset()
-// forgets the held press and the hovered objects. Bubbling stops at the first object that has
+// Each returns whether some handler received its event (Click: whether a click handler did).
+// Bubbling stops at the first object that has
 // an enabled component implementing the handler; every such component there receives it. Nothing
 // reaches an object that is inactive in the hierarchy, and a target that is inactive or under a
 // CanvasGroup with blocksRaycasts off is not hit at all. The event data is a left-button pointer
@@ -44,8 +44,6 @@ namespace UnityEngine.EventSystems {
             data.hovered.RemoveAll(go => go == null);
             return data;
         }
-
-        public static void Reset() { data = null; clickCandidate = null; }
 
         public static bool Down(GameObject target) {
             if (!Hittable(target)) return false;

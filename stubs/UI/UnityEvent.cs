@@ -12,8 +12,6 @@ namespace UnityEngine.Events {
         internal readonly List<Delegate> listeners = new List<Delegate>();
 
         internal void Add(Delegate call) { if (call != null) listeners.Add(call); }
-        internal void Remove(Delegate call) { listeners.RemoveAll(d => d.Equals(call)); }
-        public void RemoveAllListeners() { listeners.Clear(); }
 
         internal void InvokeAll(Action<Delegate> call) {
             foreach (Delegate d in listeners.ToArray()) {
@@ -24,13 +22,11 @@ namespace UnityEngine.Events {
 
     public class UnityEvent : UnityEventBase {
         public void AddListener(UnityAction call) { Add(call); }
-        public void RemoveListener(UnityAction call) { Remove(call); }
         public void Invoke() { InvokeAll(d => ((UnityAction)d)()); }
     }
 
     public class UnityEvent<T0> : UnityEventBase {
         public void AddListener(UnityAction<T0> call) { Add(call); }
-        public void RemoveListener(UnityAction<T0> call) { Remove(call); }
         public void Invoke(T0 arg0) { InvokeAll(d => ((UnityAction<T0>)d)(arg0)); }
     }
 }
