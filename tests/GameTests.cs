@@ -455,8 +455,6 @@ public class GameTests {
         Play.NoErrors();
     }
 
-    static bool Playing(string clip) { return Object.FindObjectsOfType<AudioSource>().Any(s => s.isPlaying && s.clip.name == clip); }
-
     [Fact]
     public void HudShowsBatteryHurtAndWarningsRadarBeepsAndTheCameraChases() {
         Ship ship = FreshShipAt(new Vector2(100, 100));
@@ -484,7 +482,7 @@ public class GameTests {
         bool beeped = false;
         for (int i = 0; i < 900 && !beeped; i++) {
             Play.Do("frames 1");
-            beeped = Playing("radar beep");
+            beeped = Play.Playing("radar beep");
         }
         Assert.True(beeped);
 

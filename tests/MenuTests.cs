@@ -18,7 +18,7 @@ public class MenuTests {
         Assert.NotNull(SaveLoad.metaFile);
         Assert.Equal(0.15f, Audio.GetClipDuration(Audio.clipButtonClick), 3);
         Play.Do("click \"Canvas/Options Button\"", "frames 2");
-        Assert.Contains(Object.FindObjectsOfType<AudioSource>(), s => s.isPlaying && s.clip.name == "low impact");
+        Assert.True(Play.Playing("low impact"));
         Play.Start("mainmenu");
         Play.Do("frames 5");
         Assert.Single(GameObject.FindGameObjectsWithTag("Cross Scene"));

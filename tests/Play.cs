@@ -2,6 +2,7 @@
 // the host's commands and reads the log. All tests share one data folder, as one installation does.
 using System;
 using System.IO;
+using System.Linq;
 using GameHost;
 using UnityEngine;
 using Xunit;
@@ -43,6 +44,9 @@ static class Play {
 
     public static GameObject Find(string path) { return Host.Find(path); }
     public static T Get<T>(string path) { return Find(path).GetComponent<T>(); }
+
+    /// <summary>Whether a sound of that clip is playing now.</summary>
+    public static bool Playing(string clip) { return UnityEngine.Object.FindObjectsOfType<AudioSource>().Any(s => s.isPlaying && s.clip.name == clip); }
 
     public static void NoErrors() { Assert.Equal(errorsAtStart, Debug.errorCount); }
 }

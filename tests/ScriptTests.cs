@@ -6,8 +6,6 @@ using UnityEngine.PostProcessing;
 using Xunit;
 
 public class ScriptTests {
-    static bool Playing(string clip) { return Object.FindObjectsOfType<AudioSource>().Any(s => s.isPlaying && s.clip.name == clip); }
-
     [Fact]
     public void AudioPlaysOnPooledSourcesWithChannelsVolumeRatePausesAndStops() {
         Play.Start("mainmenu");
@@ -16,9 +14,9 @@ public class ScriptTests {
         Assert.Equal(16, pool.Length);
         Channel channel = new Channel();
         Audio.PlayOnChannel(Audio.clipThruster, false, channel, 1, 1, true);
-        Assert.True(Playing("thruster"));
+        Assert.True(Play.Playing("thruster"));
         int beat = Audio.PlayOnChannel(Audio.clipHeartbeat, false, channel);
-        Assert.False(Playing("thruster"));
+        Assert.False(Play.Playing("thruster"));
         AudioSource source = pool.Single(s => s.isPlaying && s.clip.name == "heartbeat");
         Audio.SetVolume(beat, 0.3f);
         Audio.SetRate(beat, 2);
@@ -35,7 +33,7 @@ public class ScriptTests {
 
         int a = Audio.Play(Audio.clipThruster, false, 1, 1, true), b = Audio.Play(Audio.clipThruster, false, 1, 1, true);
         Audio.PauseAll();
-        Assert.False(Playing("thruster"));
+        Assert.False(Play.Playing("thruster"));
         Audio.ResumeAll();
         Assert.Equal(2, pool.Count(s => s.isPlaying && s.clip.name == "thruster"));
         Audio.Stop(a);
