@@ -268,6 +268,15 @@ public class GameTests {
         Play.Do("frames 90");
         Assert.True(buff == null);
         Assert.True(ship.core.health == ship.core.maxHealth || ship.core.GetTier().level == 1);
+
+        Vector2 far = new Vector2(100, 400);
+        ship.GetComponent<Rigidbody2D>().position = far;
+        Main.instance.GetComponent<ChaseCam>().Snap(ship.gameObject, far, Vector2.zero);
+        Play.Do("frames 300");
+        Assert.All(Object.FindObjectsOfType<Asteroid>(), a => Assert.True(Vector2.Distance(a.transform.position, far) < 40));
+        Assert.NotEmpty(Object.FindObjectsOfType<Asteroid>());
+        Assert.All(Object.FindObjectsOfType<Buff>(), b => Assert.True(Vector2.Distance(b.transform.position, far) < 40));
+        Assert.Contains(Object.FindObjectsOfType<Case>(), c => Vector2.Distance(c.transform.position, far) < 70);
         Play.NoErrors();
     }
 
