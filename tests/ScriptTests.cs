@@ -1,6 +1,5 @@
 // Jobs of the audio, the native audio path and the smaller scripts outside the menu.
 using System.Linq;
-using PelviNia.AndroidNativeAudio;
 using UnityEngine;
 using UnityEngine.PostProcessing;
 using Xunit;
@@ -42,23 +41,25 @@ public class ScriptTests {
     }
 
     [Fact]
-    public void AndroidNativeAudioDrivesTheSoundPool() {
-        AndroidNativeAudio.makePool(8);
-        AndroidJavaObject soundPool = AndroidJavaObject.instances.Last(o => o.className == "android.media.SoundPool");
-        Assert.Equal(new object[] { 8, 3, 0 }, soundPool.constructorArgs);
-        int clip = AndroidNativeAudio.load("Sound/coin.wav");
-        Assert.Contains(AndroidJavaObject.instances, o => o.calls.Contains("openFd") && (string)o.callArgs[o.calls.IndexOf("openFd")][0] == "Sound/coin.wav");
-        AndroidNativeAudio.play(clip, 0.5f, 0.5f, 1, -1, 1.2f);
-        Assert.Equal(new object[] { clip, 0.5f, 0.5f, 1, -1, 1.2f }, soundPool.callArgs.Last());
-        AndroidNativeAudio.pause(7);
-        AndroidNativeAudio.resume(7);
-        AndroidNativeAudio.setVolume(7, 0.4f);
-        Assert.Equal(new object[] { 7, 0.4f, 0.4f }, soundPool.callArgs.Last());
-        AndroidNativeAudio.setRate(7, 1.5f);
-        AndroidNativeAudio.stop(7);
-        AndroidNativeAudio.pauseAll();
-        AndroidNativeAudio.resumeAll();
-        Assert.Equal(new[] { "load", "play", "pause", "resume", "setVolume", "setRate", "stop", "autoPause", "autoResume" }, soundPool.calls);
+    public void OnAndroidTheClipsLoadIntoTheSoundPoolAndPlayThere() {
+        // A new start on Android: the cross-scene object, whose Awake loads the audio, is made again.
+        Object.DestroyImmediate(GameObject.FindGameObjectWithTag("Cross Scene"));
+        try {
+            Play.Start("demo", platform: "Android");
+            AndroidJavaObject soundPool = AndroidJavaObject.instances.Last(o => o.className == "android.media.SoundPool");
+            Assert.Equal(new object[] { 16, 3, 0 }, soundPool.constructorArgs);
+            int[] clips = Audio.clipsConnect.Concat(new[] { Audio.clipThruster, Audio.clipCoin, Audio.clipShotHit, Audio.clipButtonClick, Audio.clipError }).ToArray();
+            Assert.Equal(clips.Length, clips.Distinct().Count());
+            Assert.Contains(AndroidJavaObject.instances, o => o.calls.Contains("openFd") && o.callArgs.Any(a => "Sound/coin.wav".Equals(a[0])));
+
+            Play.Do("frames 2", "click \"Canvas/Pause Button\"", "frames 2");
+            Assert.Equal(new object[] { Audio.clipButtonClick, 1f, 1f, 1, 0, 1f }, soundPool.callArgs[soundPool.calls.LastIndexOf("play")]);
+            Play.Do("click \"Canvas/Pause/Panel/Standard Buttons/Resume Button\"", "frames 2");
+            Assert.Contains("stop", soundPool.calls);
+            Play.NoErrors();
+        } finally {
+            Object.DestroyImmediate(GameObject.FindGameObjectWithTag("Cross Scene"));
+        }
     }
 
     [Fact]

@@ -1,4 +1,4 @@
-// Stand-in for the engine's Java bridge objects and classes: there is no Java, so each object records the calls made on it and answers with a new stand-in object or the type's default.
+// Stand-in for the engine's Java bridge objects and classes: there is no Java, so each object records the calls made on it and answers with a new stand-in object, a new number each time (1, 2, 3 ..., as the IDs Java hands out), or the type's default.
 using System;
 using System.Collections.Generic;
 
@@ -6,6 +6,7 @@ namespace UnityEngine {
     public class AndroidJavaObject : IDisposable {
         static readonly Dictionary<string, Dictionary<string, object>> staticFields = new Dictionary<string, Dictionary<string, object>>();
         public static readonly List<AndroidJavaObject> instances = new List<AndroidJavaObject>();
+        static long lastNumber;
 
         readonly Dictionary<string, object> fields = new Dictionary<string, object>();
         public readonly string className;
@@ -28,6 +29,8 @@ namespace UnityEngine {
         static T Answer<T>() {
             if (typeof(T) == typeof(AndroidJavaClass)) return (T)(object)new AndroidJavaClass("java.lang.Object");
             if (typeof(T) == typeof(AndroidJavaObject)) return (T)(object)new AndroidJavaObject("java.lang.Object");
+            TypeCode code = Type.GetTypeCode(typeof(T));
+            if (code >= TypeCode.SByte && code <= TypeCode.Decimal && !typeof(T).IsEnum) return (T)Convert.ChangeType(++lastNumber, typeof(T));
             return default(T);
         }
 
