@@ -52,6 +52,7 @@ public class DPad : MonoBehaviour {
                     if (padPos.magnitude <= grabDist)
                     {
                         fingerId = touch.fingerId;
+                        hasFoundOurFinger = true;
                         // Travel is measured from the first touch point, not from the pad centre.
                         startPos = padPos;
                     }
@@ -73,17 +74,17 @@ public class DPad : MonoBehaviour {
 
                     SetStickPos(translation);
                 }
-                // If the touch just examined is not our live finger and ours has not yet turned up
-                // in this frame's array, the grab is released and the stick is recentred.
-                if (!hasFoundOurFinger)
-                {
-                    // Deallocate fingerId
-
-                    fingerId = -1;
-                    SetStickPos(Vector2.zero);
-                    translation = Vector2.zero;
-                }
             }
+        }
+        // If our live finger has not turned up in this frame's array, the grab is released and the
+        // stick is recentred.
+        if (!hasFoundOurFinger)
+        {
+            // Deallocate fingerId
+
+            fingerId = -1;
+            SetStickPos(Vector2.zero);
+            translation = Vector2.zero;
         }
     }
 

@@ -45,8 +45,8 @@ public class FiringUtil {
                     if (hitCheck.collider.transform.root == turret.transform.root) { // collided on my forcefield. ignore
                         continue;
                     }
-                    bool mineIsLocal = turret.transform.root.gameObject == Ship.local.gameObject;
-                    bool hitIsLocal = hitCheck.collider.transform.root.gameObject == Ship.local.gameObject;
+                    bool mineIsLocal = Ship.local != null && turret.transform.root.gameObject == Ship.local.gameObject;
+                    bool hitIsLocal = Ship.local != null && hitCheck.collider.transform.root.gameObject == Ship.local.gameObject;
                     bool dissimilar = mineIsLocal == hitIsLocal;
                     if (dissimilar) { // friendly fire not allowed
                         continue;
@@ -73,8 +73,8 @@ public class FiringUtil {
 				} else
 					break;
 			}
-			bool mineIsLocal = turret.transform.root.gameObject == Ship.local.gameObject;
-            bool hitIsLocal = hit.collider.transform.root.gameObject == Ship.local.gameObject;
+			bool mineIsLocal = Ship.local != null && turret.transform.root.gameObject == Ship.local.gameObject;
+            bool hitIsLocal = Ship.local != null && hit.collider.transform.root.gameObject == Ship.local.gameObject;
             if (targetObj != null && targetBase != null) {
                 Ship ship = hit.collider.transform.root.GetComponent<Ship>();
                 if(ship != null) {

@@ -31,7 +31,7 @@ public class ListFiller : MonoBehaviour {
 		template.displayUpdator.SelectItem(template.displayUpdator.currentPanel, Tier.tiers[0]);
 	}
 	
-	void Awake() {
+	void OnEnable() {
 		if(started) {
 			template.displayUpdator.UpdateWallet();
 		}

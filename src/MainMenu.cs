@@ -1,5 +1,5 @@
 /*
- * Main menu controller: on wake it restores normal time scale, loads resources, and finds the
+ * Main menu controller: on wake it restores normal time scale and audio, loads resources, and finds the
  * object tagged "Cross Scene", creating one from a loaded prefab if none exists. Menu buttons call
  * its public methods for click audio, settings load and save, and the premium purchase, which is
  * passed to that object's InAppPurchases component.
@@ -15,8 +15,9 @@ public class MainMenu : MonoBehaviour
 
 	private void Awake()
 	{
-		// Set here in case an earlier scene left time paused or slowed.
+		// Set here in case an earlier scene left time and audio paused, or time slowed.
 		Time.timeScale = 1f;
+		AudioListener.pause = false;
 		ResourceLoader.LoadAll();
 		crossSceneController = GameObject.FindGameObjectWithTag("Cross Scene");
 		if (crossSceneController == null)

@@ -126,6 +126,7 @@ public class ReaderWrapper : BinaryReader {
         GameObject shipObj = GameObject.Instantiate(ResourceLoader.prefabShip);
         Ship ship = shipObj.GetComponent<Ship>();
         Ship.local = ship;
+        shipObj.name = "Ship [Player]";
 
         FixRigidbody2D(shipObj.GetComponent<Rigidbody2D>());
 

@@ -34,6 +34,9 @@ public class SaveLoad {
 
     static void StartFresh() {
         Debug.Log("Starting a fresh game");
+        RandomSpawner.xp = 0;
+        Ship.kills = 0;
+        fieldNumPartsConnectedThisGame = 0;
 
         GameObject shipObj = GameObject.Instantiate(ResourceLoader.prefabShip,
                  Vector2.zero, Quaternion.identity);

@@ -65,9 +65,11 @@ public class GameTests {
 
         Play.Do("click \"" + PauseButton + "\"", "frames 2", "click \"" + Standard + "Main Menu Button\"", "frames 2");
         Assert.Equal("mainmenu", SceneManager.GetActiveScene().name);
+        Assert.False(AudioListener.pause);
         Play.Do("click \"Canvas/Play Button\"", "frames 45");
 
         ship = Ship.local;
+        Assert.Same(ship.gameObject, Play.Find("Ship [Player]"));
         Assert.Equal(3, ship.parts.Count);
         PartBattery loaded = Assert.IsType<PartBattery>(ship.parts[new Vector2i(0, -1)]);
         Assert.Equal(2, loaded.GetTier().level);
@@ -127,9 +129,9 @@ public class GameTests {
         Assert.True(body.angularVelocity < -10);
         body.velocity = Vector2.zero;
         body.angularVelocity = 0;
-        Play.Do("touchon 1 Canvas/DPad", "frames 1", "touch 1 140 200", "frames 30");
+        Play.Do("touchon 0 \"Canvas/Fire Button\"", "frames 1", "touchon 1 Canvas/DPad", "frames 1", "touch 1 140 200", "frames 30");
         Assert.Equal(Vector2.up, Main.dPadInput);
-        Play.Do("lift 1", "frames 2");
+        Play.Do("lift 1", "lift 0", "frames 2");
         Assert.True(body.velocity.y > 0.5f);
         body.velocity = Vector2.zero;
         Play.Do("press \"Canvas/Directional Buttons/Down Left\"", "frames 30", "release \"Canvas/Directional Buttons/Down Left\"");
@@ -407,6 +409,13 @@ public class GameTests {
         Play.Do("click \"" + ShopPath + "Buy Button\"", "frames 2");
         Assert.Equal(990, CoinController.cash);
         Assert.True(Play.Find("Canvas/Pause/Notifications/No Room").activeInHierarchy);
+
+        Object.Destroy(crowd);
+        Play.Do("click \"" + ShopPath + "Close Button\"", "frames 2");
+        CoinController.CreateBurst(ship.transform.position, 6);
+        Play.Do("frames 120", "click \"Canvas/Shop Button\"", "frames 5");
+        Assert.Equal(996, CoinController.cash);
+        Assert.Equal("$996", Text(ShopPath + "Wallet"));
         Play.NoErrors();
     }
 
@@ -458,16 +467,24 @@ public class GameTests {
         Assert.Equal(0, Ship.kills);
         Assert.Equal(0, RandomSpawner.xp);
         Assert.Single(Ship.local.parts);
-        Shoot(PartBase.SpawnLonePart(ResourceLoader.prefabPartTurret, new Vector2(0, 3)), Ship.local.core, 10000);
+        Ship.kills = 3;
+        RandomSpawner.xp = 400;
+        SaveLoad.fieldNumPartsConnectedThisGame = 2;
+        gun = PartBase.SpawnLonePart(ResourceLoader.prefabPartTurret, new Vector2(0, 3));
+        Shoot(gun, Ship.local.core, 10000);
+        Shoot(gun, Asteroid.SpawnAsteroid(new Vector2(0, 6), 1).GetComponent<Asteroid>(), 1);
         Play.Do("frames 40", "click \"Canvas/Death Screen/Main Menu Button\"", "frames 2");
         Assert.Equal("mainmenu", SceneManager.GetActiveScene().name);
+        Play.Do("click \"Canvas/Play Button\"", "frames 45");
+        Assert.Equal(0, RandomSpawner.xp);
+        Assert.Equal(0, Ship.kills);
+        Assert.Equal(0, SaveLoad.fieldNumPartsConnectedThisGame);
         Play.NoErrors();
     }
 
     [Fact]
     public void HudShowsBatteryHurtAndWarningsRadarBeepsAndTheCameraChases() {
         Ship ship = FreshShipAt(new Vector2(100, 100));
-        SaveLoad.fieldNumPartsConnectedThisGame = 0;
         PartBase.SpawnLonePart(ResourceLoader.prefabPartBlock, new Vector2(103, 100));
         Play.Do("frames 2");
         Assert.NotNull(Object.FindObjectOfType<TipDrag>());
