@@ -15,9 +15,13 @@ public class GameTests {
         Play.Start("demo");
         Play.Do("frames 2");
         Ship ship = Ship.local;
+        MoveShip(ship, pos);
+        return ship;
+    }
+
+    static void MoveShip(Ship ship, Vector2 pos) {
         ship.GetComponent<Rigidbody2D>().position = pos;
         Main.instance.GetComponent<ChaseCam>().Snap(ship.gameObject, pos, Vector2.zero);
-        return ship;
     }
 
     static PartBase[] LoneParts() { return Object.FindObjectsOfType<PartBase>().Where(p => p.GetIsLone()).ToArray(); }
@@ -272,8 +276,7 @@ public class GameTests {
         Assert.True(ship.core.health == ship.core.maxHealth || ship.core.GetTier().level == 1);
 
         Vector2 far = new Vector2(100, 400);
-        ship.GetComponent<Rigidbody2D>().position = far;
-        Main.instance.GetComponent<ChaseCam>().Snap(ship.gameObject, far, Vector2.zero);
+        MoveShip(ship, far);
         Play.Do("frames 300");
         Assert.All(Object.FindObjectsOfType<Asteroid>(), a => Assert.True(Vector2.Distance(a.transform.position, far) < 40));
         Assert.NotEmpty(Object.FindObjectsOfType<Asteroid>());
