@@ -139,8 +139,8 @@ public class AirTrail
                 break;
             }
 
-            pNode = pNode.Next;
-            lNode = lNode.Next;
+            pNode = points.First;
+            lNode = lineNodes.First;
         }
     }
 }

@@ -69,6 +69,8 @@ public class Asteroid : MonoBehaviour
 
     public void Damage(int dmg, Vector2 dir)
     {
+		// A rock already broken this frame is gone at its end; a second hit breaks nothing.
+		if (health <= 0) return;
 		lastDamagedTime = Time.time;
         health -= dmg;
 

@@ -448,6 +448,11 @@ public class Audio
                 {
                     normalPausedSources.Remove(source);
                 }
+
+                if (normalPauseAllPaused.Contains(stream))
+                {
+                    normalPauseAllPaused.Remove(stream);
+                }
             }
         }
         else

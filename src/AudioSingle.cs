@@ -51,7 +51,7 @@ public class AudioSingle
         {
             // Uses unscaled time, so changes to Time.timeScale do not affect the result. Example:
             // a 2 s clip at rate 1 reads as playing until 2 s after Play.
-            return started && Time.unscaledTime <= startTimeUnscaled + Audio.GetClipDuration(clip) * rate;
+            return started && Time.unscaledTime <= startTimeUnscaled + Audio.GetClipDuration(clip) / rate;
         }
     }
 

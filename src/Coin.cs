@@ -35,7 +35,8 @@ public class Coin : MonoBehaviour
     /// </summary>
     public void UpdateBeforeCamera()
     {
-		// pos is set only in Start, so earlier calls are ignored.
+		// pos is set only in Start, so earlier calls are ignored; an absorbed coin stops here too,
+		// since it is destroyed only at the end of the frame.
 		if (!started)
 			return;
 
@@ -70,6 +71,7 @@ public class Coin : MonoBehaviour
             if (fraction >= 1f)
             {
                 Destroy(gameObject);
+                started = false;
                 // The destroyed coin still counts this frame, so a count of 1 or less means it is
                 // the last one.
                 bool isLastCoin = GameObject.FindGameObjectsWithTag("Coin").Length <= 1;

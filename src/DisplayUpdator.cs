@@ -187,7 +187,7 @@ public class DisplayUpdator : MonoBehaviour {
 					// with the effect.
 					part.isHidden = true;
 					timePoint -= 0.17f;
-					Audio.Play(Audio.clipSlamDown);
+					Util.DelayedAction(timePoint, () => Audio.Play(Audio.clipSlamDown));
 					timePoint += 0.17f;
 					Util.DelayedAction(animStartTime, () => {
 						Vector2 pos = part.GetComponent<Collider2D>().bounds.center;

@@ -180,7 +180,7 @@ public class Main : MonoBehaviour {
     void FixedUpdate() {
     }
 
-    static float lastChargeFraction = 0;
+    float lastChargeFraction = float.NaN;
     static float lastSave = 1000000;
 
     static void TorqueTo(float delta, Rigidbody2D rb, float ang) {

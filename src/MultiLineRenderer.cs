@@ -3,7 +3,7 @@ using UnityEngine;
 
 public class MultiLineRenderer : MonoBehaviour {
     private const int MAX_POINTS = 2048;
-    private const int MAX_EDGES = MAX_POINTS + 1;
+    private const int MAX_EDGES = MAX_POINTS * 4;
     static Mesh mesh;
     public Material mat;
 
@@ -45,6 +45,7 @@ public class MultiLineRenderer : MonoBehaviour {
 
     void Update() {
         if(mesh != null){
+            Destroy(mesh);
             mesh = null;
         }
     }
@@ -114,8 +115,8 @@ public class MultiLineRenderer : MonoBehaviour {
             trigs[trigOff + 1] = vertOff;
             trigs[trigOff + 2] = vertOff - 2;
             trigs[trigOff + 3] = vertOff - 1;
-            trigs[trigOff + 4] = vertOff;
-            trigs[trigOff + 5] = vertOff + 1;
+            trigs[trigOff + 4] = vertOff + 1;
+            trigs[trigOff + 5] = vertOff;
             vertOff += 2;
             trigOff += 6;
             itt = next_;
@@ -147,7 +148,7 @@ public class MultiLineRenderer : MonoBehaviour {
                 var dir = (next.pos - node.pos).normalized;
                 if(diff >= d - cursor){
                     // Move phase up
-                    phase -= (d - cursor);
+                    phase += (d - cursor);
                     // Add last point if we are solid
                     if(currList != null) { currList.AddLast(next); }
                     break;

@@ -20,4 +20,9 @@ public class PBWindow : MonoBehaviour
 	private void Update()
 	{
 	}
+
+	private void OnDestroy()
+	{
+		Destroy(mat.mainTexture);
+	}
 }

@@ -158,6 +158,8 @@ public class PartBase : MonoBehaviour {
 	/// </summary>
 	/// <param name="dmg">Damage amount.</param>
 	public bool Damage(int dmg, RaycastHit2D hit, Vector2 dir, Ship attacker) {
+		// A part already broken this frame is gone at its end; a second hit breaks nothing.
+		if (health <= 0) return false;
 		float reactPower = -1;
 		Ship ship = GetShipCode();
 		if (ship != null) {

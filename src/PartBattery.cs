@@ -40,7 +40,7 @@ public class PartBattery : PartBlock {
 	}
 
 	public Measure GetMaxChargeMeasure(Tier tier) {
-		return new Measure(Measure.Type.Health, GetTierMaxCharge(tier), GetTierMaxCharge(Tier.Max));
+		return new Measure(Measure.Type.Charge, GetTierMaxCharge(tier), GetTierMaxCharge(Tier.Max));
 	}
 
 	public override List<Measure> GetOtherMeasures(Tier tier) {

@@ -25,8 +25,8 @@ public class TipUITouch : Tip
 		// Pointer
 		pointer.color = whiteTransparent;
 
-		pointer.transform.localPosition = pos;
-		pointer.transform.localPosition = pointer.transform.TransformPoint(new Vector3(1f / 12f, 0, 0));
+		pointer.transform.position = pos;
+		pointer.transform.position = pointer.transform.TransformPoint(new Vector3(1f / 12f, 0, 0));
 		pointer.sprite = (t > .33f && t < .67f) ? pointerDownSprite : pointerNormSprite;
 	}
 }

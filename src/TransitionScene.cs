@@ -1,7 +1,7 @@
 /*
  * Fades a full-screen Image that stays alive across scenes. Start begins loading the demo scene
- * but holds activation. Transition starts the fade-in. At full opacity the scene may activate and
- * the fade reverses, then the object destroys itself at zero.
+ * but holds activation. Transition starts the fade-in. At full opacity the scene may activate; once
+ * it has, the fade reverses, then the object destroys itself at zero.
  */
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -66,7 +66,6 @@ public class TransitionScene : MonoBehaviour
 			if (opacity >= 1f)
 			{
 				opacity = 1f;
-				dir = TransitioningDir.OUT;
 				loader.allowSceneActivation = true;
 				if (loader.isDone)
 				{

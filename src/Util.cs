@@ -10,9 +10,9 @@ public class Util {
     
     public static int Mod(int a, int b)
     {
-        // Adding |a*b|, a multiple of b at least as large as |a|, makes the sum non-negative
-        // without changing it modulo b. For a -3 and b 10: (30 - 3) % 10 = 7.
-        return (Mathf.Abs(a*b) + a)%b;
+        // a % b lies strictly between -|b| and |b|, so adding |b| makes the sum non-negative
+        // without changing it modulo b. For a -3 and b 10: (-3 + 10) % 10 = 7.
+        return (a%b + Mathf.Abs(b))%b;
     }
 
     public static int Sign(float x)

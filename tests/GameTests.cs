@@ -78,6 +78,7 @@ public class GameTests {
         PartBattery loaded = Assert.IsType<PartBattery>(ship.parts[new Vector2i(0, -1)]);
         Assert.Equal(2, loaded.GetTier().level);
         Assert.Equal(50f, ship.GetBatteryChargeData().x, 0);
+        Assert.Equal(1 - 50f / loaded.maxCharge, Play.Get<RawImage>("Canvas/Battery/Fill").uvRect.x, 2);
         Assert.InRange(ship.core.health, 60, 62);
         Assert.InRange(FiringUtil.tick - ship.parts[new Vector2i(0, 1)].GetComponent<Fireable>().lastFiredTick, 0, 48);
         Assert.Equal(cameraPos.x, Main.instance.GetComponent<ChaseCam>().regularPos.x, 0);
@@ -121,6 +122,17 @@ public class GameTests {
     public void KeysDPadAndDirectionalButtonsFlyTheShip() {
         Ship ship = FreshShipAt(new Vector2(100, 100));
         Rigidbody2D body = ship.GetComponent<Rigidbody2D>();
+        // A block's air trail after a hitch: every sample older than its life goes at once.
+        AirTrail trail = new AirTrail();
+        for (int i = 0; i < 5; i++) { trail.Update(body.position, body); Play.Do("frames 1"); }
+        Play.Do("frames 20");
+        trail.Update(body.position, body);
+        trail.Update(body.position, body);
+        body.velocity = new Vector2(0, 20);
+        trail.Draw(body, Vector2.up);
+        Play.Do("frames 1");
+        Assert.Equal(4, Play.Drawn().vertices.Length);
+        body.velocity = Vector2.zero;
         Play.Do("key w down", "frames 30", "key w up");
         float coreOnly = body.velocity.y;
         Assert.True(coreOnly > 0.5f);
@@ -230,6 +242,7 @@ public class GameTests {
 
         int kills = Ship.kills, xp = RandomSpawner.xp, coins = CoinController.unabsorbedCash, parts = enemy.parts.Count;
         enemy.core.Damage(10000, new RaycastHit2D(), Vector2.up, ship);
+        enemy.core.Damage(10000, new RaycastHit2D(), Vector2.up, ship);
         Play.Do("frames 1");
         Assert.True(enemy == null);
         Assert.Equal(kills + 1, Ship.kills);
@@ -261,6 +274,7 @@ public class GameTests {
         Assert.Equal(RigidbodyType2D.Kinematic, buff.GetComponent<Rigidbody2D>().bodyType);
         Vector2 where = rock.transform.position;
         int coins = CoinController.unabsorbedCash;
+        Shoot(ship.core, rock, 1000);
         Shoot(ship.core, rock, 1000);
         Play.Do("frames 1");
         Assert.True(rock == null);
@@ -303,6 +317,17 @@ public class GameTests {
         Assert.Equal(5, CoinController.cash);
         Assert.Equal(0, CoinController.unabsorbedCash);
         Assert.Equal("$5", Play.Do("text Canvas/Wallet").Trim());
+        // With several physics steps a frame, a coin that arrives counts once, and a later burst's
+        // coins stay unabsorbed until they arrive.
+        Time.fixedDeltaTime = 0.005f;
+        CoinController.CreateBurst(ship.transform.position, 5);
+        Play.Do("frames 10");
+        CoinController.CreateBurst(ship.transform.position, 5);
+        for (int i = 0; i < 200 && GameObject.FindGameObjectsWithTag("Coin").Length > 5; i++) Play.Do("frames 1");
+        Time.fixedDeltaTime = 0.02f;
+        Assert.Equal(5, GameObject.FindGameObjectsWithTag("Coin").Length);
+        Assert.Equal(5, CoinController.unabsorbedCash);
+        Assert.Equal(10, CoinController.cash);
         Play.NoErrors();
     }
 
@@ -488,6 +513,20 @@ public class GameTests {
     [Fact]
     public void HudShowsBatteryHurtAndWarningsRadarBeepsAndTheCameraChases() {
         Ship ship = FreshShipAt(new Vector2(100, 100));
+        // Twenty radar rings in one frame fit, every triangle faces the same way, and each frame's
+        // mesh replaces the last one.
+        for (int i = 0; i < 20; i++) MultiLineRenderer.DrawCircle(new Vector2(100, 100), i + 1, 0.03f, Color.white);
+        Play.Do("frames 1");
+        Mesh rings = Play.Drawn();
+        Vector3[] at = rings.vertices;
+        int[] triangles = rings.triangles;
+        Assert.True(at.Length >= 20 * 202);
+        for (int i = 0; i < triangles.Length; i += 3) {
+            Vector3 a = at[triangles[i]], b = at[triangles[i + 1]], c = at[triangles[i + 2]];
+            Assert.True((b.x - a.x) * (c.y - a.y) - (b.y - a.y) * (c.x - a.x) > 0);
+        }
+        Play.Do("frames 1");
+        Assert.True(rings == null);
         PartBase.SpawnLonePart(ResourceLoader.prefabPartBlock, new Vector2(103, 100));
         Play.Do("frames 2");
         Assert.NotNull(Object.FindObjectOfType<TipDrag>());
@@ -559,7 +598,9 @@ public class GameTests {
         Key("i");
         Assert.NotNull(Object.FindObjectOfType<TipDrag>());
         Assert.NotNull(Object.FindObjectOfType<TipTouch>());
-        Assert.NotNull(Play.Find("Canvas/Tips").GetComponentInChildren<TipUITouch>());
+        TipUITouch touch = Play.Find("Canvas/Tips").GetComponentInChildren<TipUITouch>();
+        Play.Do("frames 2");
+        Assert.True(Vector2.Distance(touch.pointer.transform.position, Play.Find("Canvas/Wallet").transform.position) < 1);
         Play.NoErrors();
     }
 }

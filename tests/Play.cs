@@ -3,6 +3,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using GameHost;
 using UnityEngine;
 using Xunit;
@@ -47,6 +48,9 @@ static class Play {
 
     /// <summary>Whether a sound of that clip is playing now.</summary>
     public static bool Playing(string clip) { return UnityEngine.Object.FindObjectsOfType<AudioSource>().Any(s => s.isPlaying && s.clip.name == clip); }
+
+    /// <summary>The mesh that MultiLineRenderer built from the lines drawn up to the last frame.</summary>
+    public static Mesh Drawn() { return (Mesh)typeof(MultiLineRenderer).GetField("mesh", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null); }
 
     public static void NoErrors() { Assert.Equal(errorsAtStart, Debug.errorCount); }
 }

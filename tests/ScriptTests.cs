@@ -33,10 +33,16 @@ public class ScriptTests {
         int a = Audio.Play(Audio.clipThruster, false, 1, 1, true), b = Audio.Play(Audio.clipThruster, false, 1, 1, true);
         Audio.PauseAll();
         Assert.False(Play.Playing("thruster"));
-        Audio.ResumeAll();
-        Assert.Equal(2, pool.Count(s => s.isPlaying && s.clip.name == "thruster"));
         Audio.Stop(a);
+        Audio.ResumeAll();
+        Assert.Equal(1, pool.Count(s => s.isPlaying && s.clip.name == "thruster"));
         Audio.Stop(b);
+
+        // At double rate a single sound is over in half its length and can be played again.
+        AudioSingle beatTwice = new AudioSingle(Audio.clipHeartbeat, false, 1, 2);
+        beatTwice.Play();
+        Play.Do("frames " + (int)(Audio.GetClipDuration(Audio.clipHeartbeat) * 30 + 3));
+        Assert.False(beatTwice.isPlaying);
         Play.NoErrors();
     }
 
