@@ -278,7 +278,7 @@ public class PartBase : MonoBehaviour {
 	}
 
 	public virtual void OnMount() { // called when the part is added to the ship
-		if (!(this is PartCore))
+		if (!(this is PartCore) && GetShipCode() == Ship.local)
 			SaveLoad.fieldNumPartsConnectedThisGame++;
 	}
 

@@ -528,6 +528,7 @@ public class GameTests {
         Play.Do("frames 1");
         Assert.True(rings == null);
         PartBase.SpawnLonePart(ResourceLoader.prefabPartBlock, new Vector2(103, 100));
+        RandomSpawner.SpawnEnemy(new Vector2(140, 100));
         Play.Do("frames 2");
         Assert.NotNull(Object.FindObjectOfType<TipDrag>());
         Assert.False(Play.Find("Canvas/Battery").activeSelf);
