@@ -241,7 +241,8 @@ public class SaveLoad {
         PartBase[] allPartsInScene = GameObject.FindObjectsOfType<PartBase>();
         LinkedList<PartBase> loneParts = new LinkedList<PartBase>();
         foreach (PartBase a in allPartsInScene) {
-            if (a.GetIsLone()) {
+            // A part broken this frame is destroyed only at its end, so it is left out.
+            if (a.GetIsLone() && a.health > 0) {
                 loneParts.AddLast(a);
             }
         }
@@ -256,7 +257,7 @@ public class SaveLoad {
         byte[] casesBytes = cases.FlushAndReturn();
         gameFile.SetBytes("cases", casesBytes);
 
-        Asteroid[] allAsteroidsInScene = GameObject.FindObjectsOfType<Asteroid>();
+        Asteroid[] allAsteroidsInScene = System.Array.FindAll(GameObject.FindObjectsOfType<Asteroid>(), a => a.health > 0);
         WriterWrapper asteroids = new WriterWrapper().WriteAsteroids(allAsteroidsInScene);
         byte[] astBytes = asteroids.FlushAndReturn();
         gameFile.SetBytes("asteroids", astBytes);

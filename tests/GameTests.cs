@@ -64,8 +64,13 @@ public class GameTests {
         box.prize = ItemPart.NewShield(2);
         box.respins = 0;
         Asteroid.SpawnAsteroid(new Vector2(-15, 5), 2).GetComponent<Asteroid>().health = 17;
+        Asteroid brokenRock = Asteroid.SpawnAsteroid(new Vector2(-15, -15), 1).GetComponent<Asteroid>();
+        PartBase brokenPart = PartBase.SpawnLonePart(ResourceLoader.prefabPartBlock, new Vector2(15, -15));
         Play.Do("frames 2");
         Vector2 cameraPos = Main.instance.GetComponent<ChaseCam>().regularPos;
+        // Broken in the frame of the save: neither comes back.
+        brokenRock.Damage(1000, Vector2.up);
+        brokenPart.Damage(10000, new RaycastHit2D(), Vector2.up, null);
 
         Play.Do("click \"" + PauseButton + "\"", "frames 2", "click \"" + Standard + "Main Menu Button\"", "frames 2");
         Assert.Equal("mainmenu", SceneManager.GetActiveScene().name);
@@ -89,6 +94,7 @@ public class GameTests {
         Assert.Equal("Part: Shield", loadedCase.prize.ToString());
         Assert.Equal(0, loadedCase.respins);
         Assert.Contains(Object.FindObjectsOfType<Asteroid>(), a => a.health == 17 && a.GetSize() == 2);
+        Assert.DoesNotContain(Object.FindObjectsOfType<Asteroid>(), a => a.health <= 0);
         Assert.Equal(123, RandomSpawner.xp);
         Assert.Equal(2, Ship.kills);
         Assert.IsType<PartRailgun>(Ship.bestPartPrefab);
