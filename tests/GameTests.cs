@@ -534,7 +534,7 @@ public class GameTests {
         Play.Do("frames 1");
         Assert.True(rings == null);
         PartBase.SpawnLonePart(ResourceLoader.prefabPartBlock, new Vector2(103, 100));
-        RandomSpawner.SpawnEnemy(new Vector2(140, 100));
+        RandomSpawner.SpawnEnemy(new Vector2(140, 100)); // its parts are not the player's connections
         Play.Do("frames 2");
         Assert.NotNull(Object.FindObjectOfType<TipDrag>());
         Assert.False(Play.Find("Canvas/Battery").activeSelf);
