@@ -18,7 +18,7 @@ public class ThrusterAudioEffect : MonoBehaviour
 
 	private void Start()
 	{
-		this.loop = new AudioLoop(Audio.clipThruster, 1f, 1f, this.channel);
+		this.loop = new AudioLoop(Audio.clipThruster, 0f, 1f, this.channel);
 	}
 
 	public void StartAudio()

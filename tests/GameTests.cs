@@ -139,7 +139,9 @@ public class GameTests {
         Play.Do("frames 1");
         Assert.Equal(4, Play.Drawn().vertices.Length);
         body.velocity = Vector2.zero;
-        Play.Do("key w down", "frames 30", "key w up");
+        Play.Do("key w down", "frames 30");
+        Assert.Equal(0.5f, Object.FindObjectsOfType<AudioSource>().Single(s => s.isPlaying && s.clip.name == "thruster").volume);
+        Play.Do("key w up");
         float coreOnly = body.velocity.y;
         Assert.True(coreOnly > 0.5f);
         ship.MountPart(ResourceLoader.prefabPartThruster, new Vector2i(0, -1), 2);
