@@ -253,12 +253,12 @@ public class Audio
 
             foreach (KeyValuePair<int, AudioSource> entry in normalMapStreamToSource)
             {
-                int s = entry.Key;
+                int stream = entry.Key;
                 AudioSource source = entry.Value;
 
                 // A source that is silent only because Pause or PauseAll stopped it still counts
                 // as in use.
-                if (!source.isPlaying && !normalPausedSources.Contains(source) && !normalPauseAllPaused.Contains(s))
+                if (!source.isPlaying && !normalPausedSources.Contains(source) && !normalPauseAllPaused.Contains(stream))
                 {
                     toDelete.AddLast(entry);
                 }
@@ -266,20 +266,20 @@ public class Audio
 
             foreach (KeyValuePair<int, AudioSource> entry in toDelete)
             {
-                int s = entry.Key;
+                int stream = entry.Key;
                 AudioSource source = entry.Value;
 
                 source.clip = null;
-                normalMapStreamToSource.Remove(s);
+                normalMapStreamToSource.Remove(stream);
 
                 if (normalPausedSources.Contains(source))
                 {
                     normalPausedSources.Remove(source);
                 }
 
-                if (normalPauseAllPaused.Contains(s))
+                if (normalPauseAllPaused.Contains(stream))
                 {
-                    normalPauseAllPaused.Remove(s);
+                    normalPauseAllPaused.Remove(stream);
                 }
             }
 

@@ -200,9 +200,9 @@ public class DatFile {
     }
 
     public void SetString(string key, string val) {
-        byte[] keyBytes = SerializeString(val);
+        byte[] valueBytes = SerializeString(val);
 
-        SetBytes(key, keyBytes);
+        SetBytes(key, valueBytes);
     }
 
     public void ClearValue(string key) {
@@ -279,42 +279,42 @@ public class DatFile {
     string DeserializeString(byte[] data, ref int offset) {
         short length = BitConverter.ToInt16(data, offset);
         offset += 2;
-        char[] key = new char[length];
+        char[] chars = new char[length];
         for (int i = 0; i < length; i++) {
-            key[i] = BitConverter.ToChar(data, offset);
+            chars[i] = BitConverter.ToChar(data, offset);
             offset += 2;
         }
 
-        return new string(key);
+        return new string(chars);
     }
 
     static byte[] SerializeString(string s) {
-        short keyLength = (short)s.Length;
-        int bytesLength = 2 + 2 * keyLength;
-        byte[] keyBytes = new byte[bytesLength];
+        short length = (short)s.Length;
+        int bytesLength = 2 + 2 * length;
+        byte[] bytes = new byte[bytesLength];
 
         int index = 0;
-        SerializeString(s, keyBytes, ref index);
+        SerializeString(s, bytes, ref index);
 
-        return keyBytes;
+        return bytes;
     }
 
     static void SerializeString(string s, byte[] data, ref int offset) {
         short length = (short)s.Length;
 
         //Serialization
-        byte[] keyLength = BitConverter.GetBytes(length);
+        byte[] lengthBytes = BitConverter.GetBytes(length);
 
-        data[offset++] = keyLength[0];
-        data[offset++] = keyLength[1];
+        data[offset++] = lengthBytes[0];
+        data[offset++] = lengthBytes[1];
 
         for (int i = 0; i < length; i++) {
             //Figure out what each letter is
 
-            byte[] keyLetter = BitConverter.GetBytes(s[i]);
+            byte[] charBytes = BitConverter.GetBytes(s[i]);
 
-            data[offset++] = keyLetter[0];
-            data[offset++] = keyLetter[1];
+            data[offset++] = charBytes[0];
+            data[offset++] = charBytes[1];
         }
     }
 }

@@ -11,9 +11,9 @@ public class DebugAudioContainer : MonoBehaviour {
 	}
 
 	private void LateUpdate() {
-		var trans = Camera.main != null ? Camera.main.transform : null;
-		if (trans != null) {
-			transform.position = trans.position;
+		var cameraTransform = Camera.main != null ? Camera.main.transform : null;
+		if (cameraTransform != null) {
+			transform.position = cameraTransform.position;
 		}
 	}
 }

@@ -23,9 +23,9 @@ public class ReaderWrapper : BinaryReader {
 
     public void FixRigidbody2D(Rigidbody2D rb) {
         rb.position = ReadVector2();
-        Vector3 sigh = rb.position;
-        sigh.z = rb.transform.position.z;
-        rb.transform.position = sigh;
+        Vector3 position = rb.position;
+        position.z = rb.transform.position.z;
+        rb.transform.position = position;
         rb.velocity = ReadVector2();
         rb.rotation = ReadSingle();
         rb.angularVelocity = ReadSingle();
@@ -53,11 +53,11 @@ public class ReaderWrapper : BinaryReader {
 
     public PartBase RecreateShipPart(Ship shipCode) {
         PartBase part = RecreateUniversalPart();
-        GameObject obj = part.gameObject;
+        GameObject partObj = part.gameObject;
 
         Vector2i tile = ReadVector2i();
         int rot = ReadInt32();
-        shipCode.MountPart(obj, tile, rot);
+        shipCode.MountPart(partObj, tile, rot);
 
         part.Start();
         part.DeserializeSpecificData(this);
@@ -66,8 +66,8 @@ public class ReaderWrapper : BinaryReader {
 
     public PartBase RecreateLonePart() {
         PartBase part = RecreateUniversalPart();
-        GameObject obj = part.gameObject;
-        Util.AddRigRigidbody2D(obj);
+        GameObject partObj = part.gameObject;
+        Util.AddRigRigidbody2D(partObj);
         Rigidbody2D rb = part.GetComponent<Rigidbody2D>();
         FixRigidbody2D(rb);
 
@@ -78,37 +78,37 @@ public class ReaderWrapper : BinaryReader {
 
     public PartBase[] RecreateLoneParts() {
         int count = ReadInt32();
-        PartBase[] engines = new PartBase[count];
+        PartBase[] parts = new PartBase[count];
         for (int i = 0; i < count; i++) {
-            engines[i] = RecreateLonePart();
+            parts[i] = RecreateLonePart();
         }
-        return engines;
+        return parts;
     }
 
     public Ship RecreateEnemyShip() {
-        GameObject obj = GameObject.Instantiate(ResourceLoader.prefabShip);
-        Ship code = obj.GetComponent<Ship>();
+        GameObject shipObj = GameObject.Instantiate(ResourceLoader.prefabShip);
+        Ship ship = shipObj.GetComponent<Ship>();
 
-        FixRigidbody2D(obj.GetComponent<Rigidbody2D>());
+        FixRigidbody2D(shipObj.GetComponent<Rigidbody2D>());
 
         //Spawn ship parts
         int numParts = ReadInt32();
         for (int i = 0; i < numParts; i++) {
-            RecreateShipPart(code);
+            RecreateShipPart(ship);
         }
 
         //Add component
         bool aggressive = ReadBoolean();
-        AI ai = obj.AddComponent<AI>();
+        AI ai = shipObj.AddComponent<AI>();
         ai.aggressive = aggressive;
 
-        Despawnable d = obj.AddComponent<Despawnable>();
+        Despawnable despawnable = shipObj.AddComponent<Despawnable>();
 
         //Bounty
         int bounty = ReadInt32();
-        code.bounty = bounty;
+        ship.bounty = bounty;
 
-        return code;
+        return ship;
     }
 
     public Ship[] RecreateEnemyShips() {
@@ -140,9 +140,9 @@ public class ReaderWrapper : BinaryReader {
     }
 
     public void FixChaseCam(GameObject target, ChaseCam cam) {
-        Vector2 p = ReadVector2();
-        Vector2 v = ReadVector2();
-        cam.Snap(target, p, v);
+        Vector2 pos = ReadVector2();
+        Vector2 vel = ReadVector2();
+        cam.Snap(target, pos, vel);
     }
 
     public Asteroid RecreateAsteroid() {

@@ -56,14 +56,14 @@ public class Ship : MonoBehaviour
 	{
 		if (!this.isStarted)
 		{
-			Transform transform = base.transform.Find("Parts");
-			foreach (Transform transform2 in transform)
+			Transform partsRoot = base.transform.Find("Parts");
+			foreach (Transform child in partsRoot)
 			{
-				int num = Mathf.RoundToInt(transform2.transform.localPosition.x);
-				int num2 = Mathf.RoundToInt(transform2.transform.localPosition.y);
-				if (!this.parts.ContainsKey(new Vector2i(num, num2)))
+				int x = Mathf.RoundToInt(child.transform.localPosition.x);
+				int y = Mathf.RoundToInt(child.transform.localPosition.y);
+				if (!this.parts.ContainsKey(new Vector2i(x, y)))
 				{
-					this.MountPart(transform2.gameObject, new Vector2i(num, num2), PartBase.EulerToRot(transform2.eulerAngles.z));
+					this.MountPart(child.gameObject, new Vector2i(x, y), PartBase.EulerToRot(child.eulerAngles.z));
 				}
 			}
 			this.isStarted = true;
@@ -72,13 +72,12 @@ public class Ship : MonoBehaviour
 
 	private void Update()
 	{
-		float deltaTime = Time.deltaTime;
 		if (this.core != null)
 		{
-			PartCore component = this.core.GetComponent<PartCore>();
-			if (component.health > component.maxHealth)
+			PartCore partCore = this.core.GetComponent<PartCore>();
+			if (partCore.health > partCore.maxHealth)
 			{
-				component.health = component.maxHealth;
+				partCore.health = partCore.maxHealth;
 			}
 			return;
 		}
@@ -95,12 +94,11 @@ public class Ship : MonoBehaviour
 
 	private void FixedUpdatePlayer()
 	{
-		float fixedDeltaTime = Time.fixedDeltaTime;
-		bool key = Input.GetKey("a");
-		bool key2 = Input.GetKey("d");
-		bool key3 = Input.GetKey("w");
-		bool key4 = Input.GetKey("s");
-		this.movement = new Vector2(((!key) ? 0f : -1f) + ((!key2) ? 0f : 1f), ((!key4) ? 0f : -1f) + ((!key3) ? 0f : 1f)) + Main.dPadInput + Main.dirButtonInput;
+		bool left = Input.GetKey("a");
+		bool right = Input.GetKey("d");
+		bool up = Input.GetKey("w");
+		bool down = Input.GetKey("s");
+		this.movement = new Vector2(((!left) ? 0f : -1f) + ((!right) ? 0f : 1f), ((!down) ? 0f : -1f) + ((!up) ? 0f : 1f)) + Main.dPadInput + Main.dirButtonInput;
 		if (this.movement.magnitude > 1f)
 		{
 			this.movement.Normalize();
@@ -132,27 +130,26 @@ public class Ship : MonoBehaviour
 
 	public bool TryMountPart(GameObject thisPart, Vector2i pos, int rot)
 	{
-		PartBase component = thisPart.GetComponent<PartBase>();
-		bool[] joints = component.GetJoints();
-		bool flag = false;
+		PartBase newPart = thisPart.GetComponent<PartBase>();
+		bool[] joints = newPart.GetJoints();
+		bool connected = false;
 		for (int i = 0; i < 4; i++)
 		{
-			int num = Util.Mod(i + rot, 4);
-			bool flag2 = joints[i];
-			Vector2i b = pos + PartBase.jointPosiVectors[num];
-			if (flag2 && this.parts.ContainsKey(b))
+			int jointDir = Util.Mod(i + rot, 4);
+			bool hasJoint = joints[i];
+			Vector2i neighbourPos = pos + PartBase.jointPosiVectors[jointDir];
+			if (hasJoint && this.parts.ContainsKey(neighbourPos))
 			{
-				PartBase partBase = this.parts[b];
-				GameObject gameObject = partBase.gameObject;
-				int num2 = Util.Mod(num + 2 - partBase.rot, 4);
-				if (partBase.GetJoints()[num2])
+				PartBase neighbour = this.parts[neighbourPos];
+				int neighbourJoint = Util.Mod(jointDir + 2 - neighbour.rot, 4);
+				if (neighbour.GetJoints()[neighbourJoint])
 				{
-					flag = true;
+					connected = true;
 					break;
 				}
 			}
 		}
-		if (!flag)
+		if (!connected)
 		{
 			return false;
 		}
@@ -163,24 +160,22 @@ public class Ship : MonoBehaviour
 	private void GetConnectedParts(Vector2i thisPos, HashSet<Vector2i> touchedParts)
 	{
 		PartBase partBase = this.parts[thisPos];
-		GameObject gameObject = partBase.gameObject;
 		bool[] joints = partBase.GetJoints();
 		int rot = partBase.rot;
 		touchedParts.Add(thisPos);
 		for (int i = 0; i < 4; i++)
 		{
-			int num = i + rot;
+			int jointDir = i + rot;
 			if (joints[i])
 			{
-				Vector2i v = thisPos + PartBase.jointPosiVectors[Util.Mod(num, 4)];
-				if (this.parts.ContainsKey(v) && !touchedParts.Contains(v))
+				Vector2i neighbourPos = thisPos + PartBase.jointPosiVectors[Util.Mod(jointDir, 4)];
+				if (this.parts.ContainsKey(neighbourPos) && !touchedParts.Contains(neighbourPos))
 				{
-					PartBase partBase2 = this.parts[v];
-					GameObject gameObject2 = partBase2.gameObject;
-					int rot2 = partBase2.rot;
-					if (partBase2.GetJoints()[Util.Mod(num + 2 - rot2, 4)])
+					PartBase neighbour = this.parts[neighbourPos];
+					int neighbourRot = neighbour.rot;
+					if (neighbour.GetJoints()[Util.Mod(jointDir + 2 - neighbourRot, 4)])
 					{
-						this.GetConnectedParts(v, touchedParts);
+						this.GetConnectedParts(neighbourPos, touchedParts);
 					}
 				}
 			}
@@ -203,14 +198,14 @@ public class Ship : MonoBehaviour
 		{
 			partBase = part.GetComponent<PartBase>();
 		}
-		Transform transform = base.transform.Find("Parts");
-		part.transform.SetParent(transform);
-		part.transform.localPosition = new Vector3((float)pos.x, (float)pos.y, 0f);
+		Transform partsRoot = base.transform.Find("Parts");
+		part.transform.SetParent(partsRoot);
+		part.transform.localPosition = new Vector3(pos.x, pos.y, 0f);
 		part.transform.localEulerAngles = PartBase.RotToEuler(rot);
-		Rigidbody2D component = part.GetComponent<Rigidbody2D>();
-		if (component != null)
+		Rigidbody2D rb = part.GetComponent<Rigidbody2D>();
+		if (rb != null)
 		{
-			UnityEngine.Object.DestroyImmediate(component);
+			UnityEngine.Object.DestroyImmediate(rb);
 		}
 		partBase.partPos = pos;
 		partBase.rot = rot;
@@ -232,11 +227,11 @@ public class Ship : MonoBehaviour
 		{
 			this.RecalculateJoints();
 		}
-		part.layer = ((!this.isPlayer) ? 8 : 11);
+		part.layer = ((!this.isPlayer) ? Main.LAYER_RIG : Main.LAYER_PLAYER_RIG);
 		if (!this.isPlayer || pos.Equals(Vector2i.zero))
 		{
-			Draggable component2 = part.GetComponent<Draggable>();
-			if (component2 != null)
+			Draggable draggable = part.GetComponent<Draggable>();
+			if (draggable != null)
 			{
 				part.GetComponent<Draggable>().enabled = false;
 			}
@@ -245,20 +240,20 @@ public class Ship : MonoBehaviour
 		{
 			for (int j = -1; j <= 1; j++)
 			{
-				Vector2i pos2 = pos + new Vector2i(i, j);
-				if (this.GetPart(pos2) != null)
+				Vector2i nearPos = pos + new Vector2i(i, j);
+				if (this.GetPart(nearPos) != null)
 				{
-					this.FixFullBlockMatrix(pos2);
+					this.FixFullBlockMatrix(nearPos);
 				}
 			}
 		}
 		partBase.OnMount();
 		if (this.isPlayer && (!(partBase is PartCore) || partBase.GetTier().level != 0))
 		{
-			float cashReward = (float)partBase.GetCashReward() * partBase.GetTier().multiplier;
-			float tierGetCashReward = (float)Ship.bestPartPrefab.GetTierGetCashReward(Tier.tiers[Ship.bestPartTier]);
-			tierGetCashReward *= Tier.tiers[Ship.bestPartTier].multiplier;
-			if (cashReward > tierGetCashReward || (Ship.bestPartPrefab is PartCore && Ship.bestPartTier == 0))
+			float cashReward = partBase.GetCashReward() * partBase.GetTier().multiplier;
+			float bestCashReward = Ship.bestPartPrefab.GetTierGetCashReward(Tier.tiers[Ship.bestPartTier]);
+			bestCashReward *= Tier.tiers[Ship.bestPartTier].multiplier;
+			if (cashReward > bestCashReward || (Ship.bestPartPrefab is PartCore && Ship.bestPartTier == 0))
 			{
 				Ship.bestPartPrefab = partBase.GetPrefab().GetComponent<PartBase>();
 				Ship.bestPartTier = partBase.GetTier().level;
@@ -269,65 +264,65 @@ public class Ship : MonoBehaviour
 
 	public void UnmountPart(GameObject part)
 	{
-		PartBase component = part.GetComponent<PartBase>();
-		Vector2i partPos = component.partPos;
-		Rigidbody2D component2 = base.GetComponent<Rigidbody2D>();
-		this.PartialUnmountPart(part, partPos, component2);
-		HashSet<Vector2i> hashSet = new HashSet<Vector2i>();
-		this.GetConnectedParts(this.core.GetComponent<PartBase>().partPos, hashSet);
-		Dictionary<Vector2i, GameObject> dictionary = new Dictionary<Vector2i, GameObject>();
+		PartBase partBase = part.GetComponent<PartBase>();
+		Vector2i partPos = partBase.partPos;
+		Rigidbody2D shipRb = base.GetComponent<Rigidbody2D>();
+		this.PartialUnmountPart(part, partPos, shipRb);
+		HashSet<Vector2i> connectedPositions = new HashSet<Vector2i>();
+		this.GetConnectedParts(this.core.GetComponent<PartBase>().partPos, connectedPositions);
+		Dictionary<Vector2i, GameObject> detachedParts = new Dictionary<Vector2i, GameObject>();
 		foreach (KeyValuePair<Vector2i, PartBase> keyValuePair in this.parts)
 		{
-			if (!hashSet.Contains(keyValuePair.Key))
+			if (!connectedPositions.Contains(keyValuePair.Key))
 			{
-				dictionary.Add(keyValuePair.Key, keyValuePair.Value.gameObject);
+				detachedParts.Add(keyValuePair.Key, keyValuePair.Value.gameObject);
 			}
 		}
-		foreach (KeyValuePair<Vector2i, GameObject> keyValuePair2 in dictionary)
+		foreach (KeyValuePair<Vector2i, GameObject> detached in detachedParts)
 		{
-			this.PartialUnmountPart(keyValuePair2.Value, keyValuePair2.Key, component2);
+			this.PartialUnmountPart(detached.Value, detached.Key, shipRb);
 		}
 		this.RecalculateMass();
 		if (this.isPlayer)
 		{
 			this.RecalculateJoints();
 		}
-		foreach (Vector2i pos in hashSet)
+		foreach (Vector2i pos in connectedPositions)
 		{
 			this.FixFullBlockMatrix(pos);
 		}
-		part.layer = 8;
+		part.layer = Main.LAYER_RIG;
 	}
 
 	private void PartialUnmountPart(GameObject part, Vector2i pos, Rigidbody2D rbShip)
 	{
-		PartBase component = part.GetComponent<PartBase>();
+		PartBase partBase = part.GetComponent<PartBase>();
 		part.transform.SetParent(null);
 		Util.AddRigRigidbody2D(part);
-		Draggable component2 = part.GetComponent<Draggable>();
-		if (component2 != null)
+		Draggable draggable = part.GetComponent<Draggable>();
+		if (draggable != null)
 		{
 			part.GetComponent<Draggable>().enabled = true;
 		}
-		component.OnUnmount();
+		partBase.OnUnmount();
 		this.RemovePartInternal(part);
 	}
 
 	public bool DestroyPart(GameObject part)
 	{
 		bool result = false;
-		Rigidbody2D component = base.GetComponent<Rigidbody2D>();
+		Rigidbody2D shipRb = base.GetComponent<Rigidbody2D>();
 		if (part == this.core.gameObject)
 		{
-			Dictionary<Vector2i, PartBase> dictionary = new Dictionary<Vector2i, PartBase>(this.parts);
-			foreach (KeyValuePair<Vector2i, PartBase> keyValuePair in dictionary)
+			Dictionary<Vector2i, PartBase> partsCopy = new Dictionary<Vector2i, PartBase>(this.parts);
+			foreach (KeyValuePair<Vector2i, PartBase> keyValuePair in partsCopy)
 			{
-				PartBase value = keyValuePair.Value;
-				GameObject gameObject = value.gameObject;
-				if (gameObject != part)
+				PartBase otherPart = keyValuePair.Value;
+				GameObject otherObj = otherPart.gameObject;
+				if (otherObj != part)
 				{
-					Vector2i key = keyValuePair.Key;
-					this.PartialUnmountPart(gameObject, key, component);
+					Vector2i otherPos = keyValuePair.Key;
+					this.PartialUnmountPart(otherObj, otherPos, shipRb);
 				}
 			}
 			UnityEngine.Object.Destroy(base.gameObject);
@@ -337,23 +332,23 @@ public class Ship : MonoBehaviour
 		}
 		else
 		{
-			PartBase component2 = part.GetComponent<PartBase>();
-			Vector2i partPos = component2.partPos;
+			PartBase partBase = part.GetComponent<PartBase>();
+			Vector2i partPos = partBase.partPos;
 			UnityEngine.Object.Destroy(part);
 			this.parts.Remove(partPos);
-			HashSet<Vector2i> hashSet = new HashSet<Vector2i>();
-			this.GetConnectedParts(this.core.partPos, hashSet);
-			Dictionary<Vector2i, GameObject> dictionary2 = new Dictionary<Vector2i, GameObject>();
-			foreach (KeyValuePair<Vector2i, PartBase> keyValuePair2 in this.parts)
+			HashSet<Vector2i> connectedPositions = new HashSet<Vector2i>();
+			this.GetConnectedParts(this.core.partPos, connectedPositions);
+			Dictionary<Vector2i, GameObject> detachedParts = new Dictionary<Vector2i, GameObject>();
+			foreach (KeyValuePair<Vector2i, PartBase> keyValuePair in this.parts)
 			{
-				if (!hashSet.Contains(keyValuePair2.Key))
+				if (!connectedPositions.Contains(keyValuePair.Key))
 				{
-					dictionary2.Add(keyValuePair2.Key, keyValuePair2.Value.gameObject);
+					detachedParts.Add(keyValuePair.Key, keyValuePair.Value.gameObject);
 				}
 			}
-			foreach (KeyValuePair<Vector2i, GameObject> keyValuePair3 in dictionary2)
+			foreach (KeyValuePair<Vector2i, GameObject> detached in detachedParts)
 			{
-				this.PartialUnmountPart(keyValuePair3.Value, keyValuePair3.Key, component);
+				this.PartialUnmountPart(detached.Value, detached.Key, shipRb);
 			}
 			this.RecalculateMass();
 			if (this.isPlayer)
@@ -392,12 +387,12 @@ public class Ship : MonoBehaviour
 
 	public void RecalculateMass()
 	{
-		float num = 0f;
+		float totalMass = 0f;
 		foreach (PartBase partBase in this.parts.Values)
 		{
-			num += partBase.GetMass();
+			totalMass += partBase.GetMass();
 		}
-		base.GetComponent<Rigidbody2D>().mass = num;
+		base.GetComponent<Rigidbody2D>().mass = totalMass;
 	}
 
 	public void RecalculateJoints()
@@ -405,19 +400,19 @@ public class Ship : MonoBehaviour
 		this.joints.Clear();
 		foreach (KeyValuePair<Vector2i, PartBase> keyValuePair in this.parts)
 		{
-			Vector2i key = keyValuePair.Key;
-			PartBase value = keyValuePair.Value;
-			GameObject gameObject = value.gameObject;
-			int rot = value.rot;
-			bool[] joints = value.GetJoints();
+			Vector2i partPos = keyValuePair.Key;
+			PartBase partBase = keyValuePair.Value;
+			GameObject partObj = partBase.gameObject;
+			int rot = partBase.rot;
+			bool[] joints = partBase.GetJoints();
 			for (int i = 0; i < 4; i++)
 			{
-				int num = Util.Mod(i + rot, 4);
-				bool flag = joints[i];
-				if (flag && !this.parts.ContainsKey(key + PartBase.jointPosiVectors[num]))
+				int jointDir = Util.Mod(i + rot, 4);
+				bool hasJoint = joints[i];
+				if (hasJoint && !this.parts.ContainsKey(partPos + PartBase.jointPosiVectors[jointDir]))
 				{
-					JointData key2 = new JointData(key, num, gameObject.transform.localPosition + (Vector3)PartBase.jointPosVectors[num] * 0.8f);
-					this.joints.Add(key2, value);
+					JointData joint = new JointData(partPos, jointDir, partObj.transform.localPosition + (Vector3)PartBase.jointPosVectors[jointDir] * 0.8f);
+					this.joints.Add(joint, partBase);
 				}
 			}
 		}
@@ -425,19 +420,19 @@ public class Ship : MonoBehaviour
 
 	private void RemovePartInternal(GameObject part)
 	{
-		PartBase component = part.GetComponent<PartBase>();
-		Vector2i partPos = component.partPos;
-		if (this.parts.ContainsKey(partPos) && this.parts[partPos] == component)
+		PartBase partBase = part.GetComponent<PartBase>();
+		Vector2i partPos = partBase.partPos;
+		if (this.parts.ContainsKey(partPos) && this.parts[partPos] == partBase)
 		{
 			this.parts.Remove(partPos);
 		}
-		if (component is PartThruster)
+		if (partBase is PartThruster)
 		{
-			this.thrusters.Remove((PartThruster)component);
+			this.thrusters.Remove((PartThruster)partBase);
 		}
-		if (component is PartBattery)
+		if (partBase is PartBattery)
 		{
-			this.batteries.Remove((PartBattery)component);
+			this.batteries.Remove((PartBattery)partBase);
 		}
 	}
 
@@ -467,22 +462,21 @@ public class Ship : MonoBehaviour
 
 	public Vector2 GetBatteryChargeData()
 	{
-		float num = 0f;
-		float num2 = 0f;
+		float totalCharge = 0f;
+		float totalMaxCharge = 0f;
 		foreach (PartBattery partBattery in this.batteries)
 		{
-			GameObject gameObject = partBattery.gameObject;
-			num += partBattery.charge;
-			num2 += partBattery.maxCharge;
+			totalCharge += partBattery.charge;
+			totalMaxCharge += partBattery.maxCharge;
 		}
-		return new Vector2(num, num2);
+		return new Vector2(totalCharge, totalMaxCharge);
 	}
 
 	public void SetBatteryCharge(float newCharge)
 	{
 		Vector2 batteryChargeData = this.GetBatteryChargeData();
-		float x = batteryChargeData.x;
-		float y = batteryChargeData.y;
+		float totalCharge = batteryChargeData.x;
+		float totalMaxCharge = batteryChargeData.y;
 		if (newCharge <= 0f)
 		{
 			foreach (PartBattery partBattery in this.batteries)
@@ -492,44 +486,44 @@ public class Ship : MonoBehaviour
 			}
 			return;
 		}
-		if (newCharge >= y)
+		if (newCharge >= totalMaxCharge)
 		{
-			foreach (PartBattery partBattery2 in this.batteries)
+			foreach (PartBattery partBattery in this.batteries)
 			{
-				partBattery2.charge = partBattery2.maxCharge;
+				partBattery.charge = partBattery.maxCharge;
 			}
 			return;
 		}
-		float num = newCharge - x;
-		if (num == 0f)
+		float chargeChange = newCharge - totalCharge;
+		if (chargeChange == 0f)
 		{
 			return;
 		}
-		if (num > 0f)
+		if (chargeChange > 0f)
 		{
-			float num2 = 0f;
-			foreach (PartBattery partBattery3 in this.batteries)
+			float totalFreeCapacity = 0f;
+			foreach (PartBattery partBattery in this.batteries)
 			{
-				num2 += partBattery3.maxCharge - partBattery3.charge;
+				totalFreeCapacity += partBattery.maxCharge - partBattery.charge;
 			}
-			foreach (PartBattery partBattery4 in this.batteries)
+			foreach (PartBattery partBattery in this.batteries)
 			{
-				float num3 = partBattery4.maxCharge - partBattery4.charge;
-				partBattery4.charge += num * (num3 / num2);
+				float freeCapacity = partBattery.maxCharge - partBattery.charge;
+				partBattery.charge += chargeChange * (freeCapacity / totalFreeCapacity);
 			}
 		}
 		else
 		{
-			float num4 = 0f;
-			foreach (PartBattery partBattery5 in this.batteries)
+			float totalStoredCharge = 0f;
+			foreach (PartBattery partBattery in this.batteries)
 			{
-				num4 += partBattery5.charge;
+				totalStoredCharge += partBattery.charge;
 			}
-			foreach (PartBattery partBattery6 in this.batteries)
+			foreach (PartBattery partBattery in this.batteries)
 			{
-				float charge = partBattery6.charge;
-				partBattery6.charge += num * (charge / num4);
-				partBattery6.lastUsed = Time.time;
+				float charge = partBattery.charge;
+				partBattery.charge += chargeChange * (charge / totalStoredCharge);
+				partBattery.lastUsed = Time.time;
 			}
 		}
 	}
@@ -546,8 +540,8 @@ public class Ship : MonoBehaviour
 	{
 		if (this.core != null)
 		{
-			PartBase component = this.core.GetComponent<PartBase>();
-			return (float)component.health / (float)component.maxHealth;
+			PartBase corePart = this.core.GetComponent<PartBase>();
+			return (float)corePart.health / corePart.maxHealth;
 		}
 		return 0f;
 	}
@@ -557,7 +551,7 @@ public class Ship : MonoBehaviour
 		this.bounty = 0;
 		foreach (KeyValuePair<Vector2i, PartBase> keyValuePair in this.parts)
 		{
-			this.bounty += (int)keyValuePair.Value.GetCashReward();
+			this.bounty += keyValuePair.Value.GetCashReward();
 		}
 	}
 }

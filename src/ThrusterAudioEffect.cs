@@ -23,17 +23,17 @@ public class ThrusterAudioEffect : MonoBehaviour
 
 	public void StartAudio()
 	{
-		float num;
-		Ship component = this.transform.root.GetComponent<Ship>();
-		if (component != null && !component.isPlayer)
+		float waitTime;
+		Ship ship = this.transform.root.GetComponent<Ship>();
+		if (ship != null && !ship.isPlayer)
 		{
-			num = 0.15f;
+			waitTime = thrusterOnWaitTimeAI;
 		}
 		else
 		{
-			num = 0f;
+			waitTime = 0f;
 		}
-		if (Time.time - this.thrusterOnTime >= num)
+		if (Time.time - this.thrusterOnTime >= waitTime)
 		{
 			this.loop.Play();
 			if (this.thrusterShuttingDown)
@@ -63,7 +63,7 @@ public class ThrusterAudioEffect : MonoBehaviour
 		{
 			if (this.thrusterShuttingDown)
 			{
-				this.loop.volume -= this.maxVolume / 0.1f * deltaTime;
+				this.loop.volume -= this.maxVolume / maxVolumeChangeTime * deltaTime;
 				if (this.loop.volume <= 0f)
 				{
 					this.thrusterShuttingDown = false;
@@ -71,7 +71,7 @@ public class ThrusterAudioEffect : MonoBehaviour
 			}
 			else if (this.loop.volume < this.maxVolume)
 			{
-				this.loop.volume += this.maxVolume / 0.1f * deltaTime;
+				this.loop.volume += this.maxVolume / maxVolumeChangeTime * deltaTime;
 				if (this.loop.volume > this.maxVolume)
 				{
 					this.loop.volume = this.maxVolume;

@@ -161,14 +161,14 @@ public class UnboundStream : System.IO.Stream
     /// </summary>
     byte[] GetBlockAt(int offset)
     {
-        var idx = offset / blockSize;
-        var i = this.dataBlocks.Count - 1;
-        var c = idx - i;
-        for (var j = 0; j < c; j++)
+        var index = offset / blockSize;
+        var lastIndex = this.dataBlocks.Count - 1;
+        var missingCount = index - lastIndex;
+        for (var j = 0; j < missingCount; j++)
         {
             this.dataBlocks.Add(new byte[blockSize]);
         }
-        return this.dataBlocks[idx];
+        return this.dataBlocks[index];
     }
 
     /// <summary>
@@ -178,22 +178,21 @@ public class UnboundStream : System.IO.Stream
     /// </summary>
     public override void Write(byte[] buffer, int bufferOffset, int bufferCount)
     {
-        int originalOffset = this.offset;
         int targetOffset = this.offset + bufferCount;
 
         while (this.offset < targetOffset)
         {
-            var targetInnerOffset = this.blockOffset + blockSize;
-            if (targetInnerOffset > targetOffset)
+            var chunkEnd = this.blockOffset + blockSize;
+            if (chunkEnd > targetOffset)
             {
-                targetInnerOffset = targetOffset;
+                chunkEnd = targetOffset;
             }
-            var c = targetInnerOffset - this.offset;
-            Array.Copy(buffer, bufferOffset, this.currentBlock, innerOffset, c);
+            var chunkLength = chunkEnd - this.offset;
+            Array.Copy(buffer, bufferOffset, this.currentBlock, innerOffset, chunkLength);
             // Reaching a block boundary here is what moves currentBlock on to the next block,
             // appending it if needed.
-            this.SetOffset(targetInnerOffset);
-            bufferOffset += c;
+            this.SetOffset(chunkEnd);
+            bufferOffset += chunkLength;
         }
     }
 
@@ -212,16 +211,16 @@ public class UnboundStream : System.IO.Stream
         this.output = new byte[this.offset];
         // Number of blocks below the position: position 130 gives 3 blocks, copied as 64, 64 and 2
         // bytes.
-        int n = this.CeilDivideInteger(this.offset, blockSize);
-        for (int i = 0; i < n; i++)
+        int blockCount = this.CeilDivideInteger(this.offset, blockSize);
+        for (int i = 0; i < blockCount; i++)
         {
-            byte[] bytes = this.GetBlockAt(i * blockSize);
-            int l = this.offset - i * blockSize;
-            if (l > blockSize)
+            byte[] block = this.GetBlockAt(i * blockSize);
+            int length = this.offset - i * blockSize;
+            if (length > blockSize)
             {
-                l = blockSize;
+                length = blockSize;
             }
-            Array.Copy(bytes, 0, this.output, i * blockSize, l);
+            Array.Copy(block, 0, this.output, i * blockSize, length);
         }
     }
 

@@ -144,21 +144,21 @@ public class WriterWrapper : BinaryWriter
 
 	public WriterWrapper WriteCases(Case[] cases)
 	{
-		int num = cases.Length;
-		this.Write(num);
-		foreach (Case c in cases)
+		int count = cases.Length;
+		this.Write(count);
+		foreach (Case caseCode in cases)
 		{
-			this.WriterCase(c);
+			this.WriterCase(caseCode);
 		}
 		return this;
 	}
 
-	public WriterWrapper WriterCase(Case c)
+	public WriterWrapper WriterCase(Case caseCode)
 	{
-		this.WriteVector2(c.transform.position);
-		Item.SerializeItem(this, c.prize);
-		this.Write(c.respins);
-		this.Write(c.claimed);
+		this.WriteVector2(caseCode.transform.position);
+		Item.SerializeItem(this, caseCode.prize);
+		this.Write(caseCode.respins);
+		this.Write(caseCode.claimed);
 		return this;
 	}
 }
