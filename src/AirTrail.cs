@@ -70,10 +70,10 @@ public class AirTrail
             // Weights speed by how closely the motion lines up with posDir turned into world
             // space. An absolute dot of 1 gives 2, which is clamped to 1; about 0.55 gives 0; and
             // 0 gives -2.4, so sideways motion pushes the trail below minSpeed.
-            float dist = Mathf.Lerp(-2.4f, 2, Mathf.Abs(Vector2.Dot(vel.normalized, rb.transform.TransformDirection(posDir))));
-            if (dist > 1) dist = 1;
+            float alignment = Mathf.Lerp(-2.4f, 2, Mathf.Abs(Vector2.Dot(vel.normalized, rb.transform.TransformDirection(posDir))));
+            if (alignment > 1) alignment = 1;
 
-            float speed = vel.magnitude * dist;
+            float speed = vel.magnitude * alignment;
             // Below minSpeed the trail is cleared rather than faded, so it starts again from the
             // next sample.
             if (speed < minSpeed)

@@ -57,7 +57,7 @@ public class Asteroid : MonoBehaviour
 	private void Update()
 	{
 		// Calculate color
-		float healthFraction = (float)health / (float)maxHealth;
+		float healthFraction = (float)health / maxHealth;
 		Color color = Util.GenerateEntityColor(Color.white, healthFraction, lastDamagedTime);
 		GetComponent<SpriteRenderer>().color = color;
 	}
@@ -97,7 +97,7 @@ public class Asteroid : MonoBehaviour
 			float explosionVolume = explosionSoundVolumes[size - 1];
 			float explosionPitch = explosionSoundPitches[size - 1];
 
-			Explosion.GenerateExplosion(transform.position, (float)size * 1f, Color.white, dropColor, explosionVolume, explosionPitch);
+			Explosion.GenerateExplosion(transform.position, size * 1f, Color.white, dropColor, explosionVolume, explosionPitch);
 
             if (size > 1)
             {
@@ -109,11 +109,11 @@ public class Asteroid : MonoBehaviour
             // Example: a large rock yields 6 coins, a small one 4.
             CoinController.CreateBurst(transform.position, 3 + size);
 
-			float shakeAmt = (float)size * 0.1f;
+			float shakeAmt = size * 0.1f;
 			Vector2 shakeDir = new Vector2(dir.y, -dir.x) ;
 			Main.instance.GetComponent<ChaseCam>().Shake(shakeDir * shakeAmt);
 
-			Shockwave.CreateShockwave(transform.position, (float)size / 3f);
+			Shockwave.CreateShockwave(transform.position, size / 3f);
 
 			Audio.Play(Audio.clipBassExplosion, true, explosionSoundVolumes[size - 1], explosionSoundPitches[size - 1]);
 		}
@@ -129,11 +129,11 @@ public class Asteroid : MonoBehaviour
 		Vector3 offset = axis.normalized * newSize * 0.4f;
 		Vector2 velo = axis.normalized * 1f;
 
-		GameObject a = SpawnAsteroid(transform.position + offset, newSize);
-		GameObject b = SpawnAsteroid(transform.position - offset, newSize);
+		GameObject rockA = SpawnAsteroid(transform.position + offset, newSize);
+		GameObject rockB = SpawnAsteroid(transform.position - offset, newSize);
 
-		a.GetComponent<Rigidbody2D>().velocity = velo;
-		b.GetComponent<Rigidbody2D>().velocity = -velo;
+		rockA.GetComponent<Rigidbody2D>().velocity = velo;
+		rockB.GetComponent<Rigidbody2D>().velocity = -velo;
 	}
 
     public void SetDrop(GameObject drop)
@@ -150,18 +150,18 @@ public class Asteroid : MonoBehaviour
 	 */
 	public static GameObject SpawnAsteroid(Vector2 pos, int size, int skinID = -1)
 	{
-		GameObject[] tiers;
+		GameObject[] skinPrefabs;
 
 		switch(size)
         {
 			case 1:
-				tiers = ResourceLoader.prefabAsteroidsSmall;
+				skinPrefabs = ResourceLoader.prefabAsteroidsSmall;
 				break;
 			case 2:
-				tiers = ResourceLoader.prefabAsteroidsMedium;
+				skinPrefabs = ResourceLoader.prefabAsteroidsMedium;
 				break;
 			case 3:
-				tiers = ResourceLoader.prefabAsteroidsLarge;
+				skinPrefabs = ResourceLoader.prefabAsteroidsLarge;
 				break;
 			default:
 				Debug.Log("Tried to spawn an asteroid of non-existing size!");
@@ -170,8 +170,8 @@ public class Asteroid : MonoBehaviour
 
 		// -1 means a random skin; the int overload of Random.Range excludes the upper bound, so
 		// the index stays inside the array. A given skinID must itself be a valid index.
-		skinID = skinID == -1 ? Random.Range(0, tiers.Length) : skinID;
-		GameObject prefab = tiers[skinID];
+		skinID = skinID == -1 ? Random.Range(0, skinPrefabs.Length) : skinID;
+		GameObject prefab = skinPrefabs[skinID];
 
 		// Spawn new instance
 		GameObject asteroidObjectNew = Instantiate(prefab, pos, Quaternion.Euler(0, 0, Random.Range(0f, 360f)));

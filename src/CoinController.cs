@@ -21,8 +21,8 @@ public class CoinController : MonoBehaviour {
         UpdateWalletText();
     }
 
-    public static void CreateBurst(Vector2 pos, int n) {
-        for (int i = 0; i < n; i++) {
+    public static void CreateBurst(Vector2 pos, int count) {
+        for (int i = 0; i < count; i++) {
             GameObject coinObject = Instantiate(ResourceLoader.prefabCoin, pos, Quaternion.identity);
             Coin coin = coinObject.GetComponent<Coin>();
             coin.vel = Random.insideUnitCircle.normalized * Random.Range(Coin.initialVelMin, Coin.initialVelMax);

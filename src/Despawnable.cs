@@ -24,8 +24,8 @@ public class Despawnable : MonoBehaviour {
             if (transform.root != transform) {
                 return;
             }
-            float sqr = (transform.position - Camera.main.transform.position).sqrMagnitude;
-            if (sqr > maxDistanceSqr) {
+            float distSqr = (transform.position - Camera.main.transform.position).sqrMagnitude;
+            if (distSqr > maxDistanceSqr) {
                 Destroy(gameObject);
                 return;
             }

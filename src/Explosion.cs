@@ -18,13 +18,11 @@ public class Explosion : MonoBehaviour {
     }
 
     void Update() {
-        float curTime, dt;
+        float curTime;
         if (useUnscaledTime) {
             curTime = Time.unscaledTime;
-            dt = Time.unscaledDeltaTime;
         } else {
             curTime = Time.time;
-            dt = Time.deltaTime;
         }
 
         float life = (maxLife - (curTime - startTime));
@@ -63,9 +61,9 @@ public class Explosion : MonoBehaviour {
 
         Color solidColor = partBase.ColorSolid();
         float mass = partBase.GetMass();
-        float delta = Mathf.InverseLerp(0.25f, 1, mass);
-        float volMul = Mathf.Lerp(0.7f, 1f, delta);
-        float pitchMul = Mathf.Lerp(0.8f, 1f, delta);
+        float massFrac = Mathf.InverseLerp(0.25f, 1, mass);
+        float volMul = Mathf.Lerp(0.7f, 1f, massFrac);
+        float pitchMul = Mathf.Lerp(0.8f, 1f, massFrac);
 
         return GenerateExplosion(part.transform.position, 1, solidColor, solidColor, volMul, pitchMul, false);
     }
@@ -87,7 +85,7 @@ public class Explosion : MonoBehaviour {
         Explosion explosion = explosionObject.GetComponent<Explosion>();
 
         explosion.maxLife = 0.5f;
-        explosion.maxSize = SELF_DESTRUCT_TIME;
+        explosion.maxSize = 1.5f;
 
         explosion.ringObject.GetComponent<SpriteRenderer>().color = ringColor;
 

@@ -16,7 +16,7 @@ public class Fireable: MonoBehaviour {
     public float lastFired = -10000;
     public int lastFiredTick = -10000;
 
-    public float cooldown => cooldownTicks/48f;
+    public float cooldown => cooldownTicks/(float)FiringUtil.TICKS_PER_SECOND;
 
     public float GetTimeSinceLastFired() {
         return Time.time - lastFired;
@@ -28,18 +28,18 @@ public class Fireable: MonoBehaviour {
     public static void Initialize() {
         foreach (var pair in PartBase.codeNamesByPrefab) {
             GameObject prefab = pair.Key;
-            PartBase pb = prefab.GetComponent<PartBase>();
-            Fireable f = pb.GetComponent<Fireable>();
-            if (f != null) {
-                float damage = f.baseDamage*f.shots;
+            PartBase part = prefab.GetComponent<PartBase>();
+            Fireable fireable = part.GetComponent<Fireable>();
+            if (fireable != null) {
+                float damage = fireable.baseDamage*fireable.shots;
                 if (damage > highestDamage) {
                     highestDamage = damage;
                 }
-                float rate = 48f/f.cooldownTicks;
+                float rate = (float)FiringUtil.TICKS_PER_SECOND/fireable.cooldownTicks;
                 if (rate > highestRate) {
                     highestRate = rate;
                 }
-                float spread = f.spread;
+                float spread = fireable.spread;
                 if (spread > greatestSpread) {
                     greatestSpread = spread;
                 }

@@ -47,8 +47,8 @@ public class FiringUtil {
                     }
                     bool mineIsLocal = Ship.local != null && turret.transform.root.gameObject == Ship.local.gameObject;
                     bool hitIsLocal = Ship.local != null && hitCheck.collider.transform.root.gameObject == Ship.local.gameObject;
-                    bool dissimilar = mineIsLocal == hitIsLocal;
-                    if (dissimilar) { // friendly fire not allowed
+                    bool sameSide = mineIsLocal == hitIsLocal;
+                    if (sameSide) { // friendly fire not allowed
                         continue;
                     }
                     if (hitCheck.collider.transform.root.GetComponent<Ship>() == null) { // colliding with a non-ship forcefield (probably a case or a collectible)
@@ -80,15 +80,15 @@ public class FiringUtil {
                 if(ship != null) {
                     ship.lastHit = Time.time;
                 }
-				bool dissimilar = mineIsLocal == hitIsLocal;
-				if (!dissimilar) {
-					Ship onlyChildParentShip = null;
+				bool sameSide = mineIsLocal == hitIsLocal;
+				if (!sameSide) {
+					Ship attacker = null;
 					if (turret != null && turret.GetComponent<PartBase>() != null) {
-						onlyChildParentShip = turret.GetComponent<PartBase>().GetShipCode();
+						attacker = turret.GetComponent<PartBase>().GetShipCode();
 					}
-					bool didNotifyServer = targetBase.Damage(damage, hit, dir, onlyChildParentShip);
+					bool damaged = targetBase.Damage(damage, hit, dir, attacker);
 					if (Ship.local != null && hit.collider.transform.root.gameObject == Ship.local.gameObject) {
-						float kickStrength = didNotifyServer ? BULLET_IMPULSE : 0.2f;
+						float kickStrength = damaged ? BULLET_IMPULSE : 0.2f;
 
 						float calcKick = kickStrength;
 
@@ -97,15 +97,15 @@ public class FiringUtil {
 				}
             }
 			else {
-				GameObject obj = hit.collider.gameObject;
+				GameObject hitObj = hit.collider.gameObject;
 				// asteroid or lootbox
-				if (obj.GetComponent<Asteroid>() != null) {
-					GameObject astObj = obj;
+				if (hitObj.GetComponent<Asteroid>() != null) {
+					GameObject astObj = hitObj;
 					Asteroid ast = astObj.GetComponent<Asteroid>();
 					ast.Damage(damage, dir);
 				}
-                if (obj.GetComponent<Case>() != null) {
-                    Case cCase = obj.GetComponent<Case>();
+                if (hitObj.GetComponent<Case>() != null) {
+                    Case cCase = hitObj.GetComponent<Case>();
                     cCase.OnHit();
                 }
 			}

@@ -18,18 +18,18 @@ public class Forcefield : MonoBehaviour {
 		hitsObject.transform.eulerAngles = Vector3.zero;
 		LinkedList<GameObject> cleanup = new LinkedList<GameObject>();
 		foreach(KeyValuePair<GameObject, float> pair in hits) {
-			GameObject obj = pair.Key;
-            float str = pair.Value;
-			float life = (str + hitMaxLife - Time.time);
-			float mul = life / hitMaxLife;
+			GameObject hitObj = pair.Key;
+            float hitTime = pair.Value;
+			float life = (hitTime + hitMaxLife - Time.time);
+			float lifeFrac = life / hitMaxLife;
 			if (life > 0) {
 
-				SpriteRenderer renderer = obj.GetComponent<SpriteRenderer>();
+				SpriteRenderer renderer = hitObj.GetComponent<SpriteRenderer>();
 				Color c = renderer.color;
-				c.a = mul * mul * mul * mul * mul;
+				c.a = lifeFrac * lifeFrac * lifeFrac * lifeFrac * lifeFrac;
 				renderer.color = c;
 			} else {
-				cleanup.AddLast(obj);
+				cleanup.AddLast(hitObj);
 			}
 		}
 		foreach (GameObject go in cleanup) {

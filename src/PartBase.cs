@@ -163,7 +163,7 @@ public class PartBase : MonoBehaviour {
 		float reactPower = -1;
 		Ship ship = GetShipCode();
 		if (ship != null) {
-			if (ship.isPlayer) reactPower = Mathf.Max(reactPower, COLOR_BUFF_FADEIN);
+			if (ship.isPlayer) reactPower = Mathf.Max(reactPower, .1f);
 			else if (attacker != null) {
 				AI ai = ship.GetComponent<AI>();
 				ai.TryLockOnTarget(attacker.gameObject);
@@ -299,8 +299,8 @@ public class PartBase : MonoBehaviour {
 	/// </summary>
 	/// <param name="z">Z euler angle.</param>
 	public static int EulerToRot(float z) {
-		int zPlusYes = Mathf.RoundToInt(z / 90);
-		return Util.Mod(zPlusYes, 4);
+		int quarterTurns = Mathf.RoundToInt(z / 90);
+		return Util.Mod(quarterTurns, 4);
 	}
 
 	/// <summary>
@@ -321,13 +321,13 @@ public class PartBase : MonoBehaviour {
 	public static PartBase SpawnLonePart(GameObject prefab, Vector2 pos, Tier tier = null, Quaternion? rotation = null) {
 		tier = tier ?? Tier.tiers[0];
 		rotation = rotation ?? Quaternion.identity;
-		GameObject g = (GameObject)Instantiate(prefab, pos, rotation.Value);
-		PartBase part = g.GetComponent<PartBase>();
+		GameObject partObj = Instantiate(prefab, pos, rotation.Value);
+		PartBase part = partObj.GetComponent<PartBase>();
 		if (part is PartThruster || part is PartTurret) {
 			part.transform.position += part.transform.up * .3f;
 		}
 		part.SetTier(tier);
-		Util.AddRigRigidbody2D(g);
+		Util.AddRigRigidbody2D(partObj);
 		return part;
 	}
 
@@ -341,7 +341,7 @@ public class PartBase : MonoBehaviour {
 		float mag = thrustIn.magnitude * .3f;
 		Vector2 pointVel = rb.GetPointVelocity(worldPos);
 		float velComp = Vector2.Dot(pointVel, thrustIn.normalized);
-		float crazy = Mathf.Clamp(mag - velComp, 0, mag) / mag;
-		rb.AddForceAtPosition(thrustIn * crazy, worldPos);
+		float thrustScale = Mathf.Clamp(mag - velComp, 0, mag) / mag;
+		rb.AddForceAtPosition(thrustIn * thrustScale, worldPos);
 	}
 }

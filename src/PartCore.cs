@@ -36,7 +36,6 @@ public class PartCore : PartBlock {
 		Vector2i pos = partPos + jointPosiVectors[Util.Mod(side + rot, 4)];
 		if (ship.parts.ContainsKey(pos)) {
 			PartBase part = ship.parts[pos];
-			GameObject partObj = part.gameObject;
 			return part.GetJoints()[Util.Mod(side + 2 - part.rot + rot, 4)];
 		} else
 			return false;

@@ -44,8 +44,8 @@ public class PartShield : PartBlock {
 		} else {
 			float dt = Time.time - offTime;
 			if (dt <= .3f) {
-				bool ririt = Util.Mod(dt, .15f) > .075f;
-				if (ririt) {
+				bool flickerOff = Util.Mod(dt, .15f) > .075f;
+				if (flickerOff) {
 					ringShow = false;
 				} else {
 					ringShow = true;

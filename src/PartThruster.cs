@@ -63,37 +63,37 @@ public class PartThruster : PartBase
 
 	protected override void CustomFixedUpdate()
 	{
-		Ship shipCode = this.GetShipCode();
-		int num = 0;
-		if (shipCode != null)
+		Ship ship = this.GetShipCode();
+		int thrustSign = 0;
+		if (ship != null)
 		{
 			Rigidbody2D rigidBody = this.GetRigidBody();
-			Vector2 movement = shipCode.GetMovement();
-			int num2 = Util.Sign(movement.x);
-			int num3 = Util.Sign(movement.y);
-			int num4 = Util.Sign(this.partPos.x);
-			int num5 = Util.Sign(this.partPos.y);
+			Vector2 movement = ship.GetMovement();
+			int moveX = Util.Sign(movement.x);
+			int moveY = Util.Sign(movement.y);
+			int sideX = Util.Sign(this.partPos.x);
+			int sideY = Util.Sign(this.partPos.y);
 			if (this.rot % 2 == 0)
 			{
-				int num6 = (this.rot == 0) ? -1 : 1;
-				num = num3;
-				num += num4 * -num2;
-				num = Util.Sign(num);
-				num *= num6;
+				int facing = (this.rot == 0) ? -1 : 1;
+				thrustSign = moveY;
+				thrustSign += sideX * -moveX;
+				thrustSign = Util.Sign(thrustSign);
+				thrustSign *= facing;
 			}
 			else
 			{
-				int num7 = (this.rot == 1) ? -1 : 1;
-				num = num5 * -num2;
-				num *= num7;
+				int facing = (this.rot == 1) ? -1 : 1;
+				thrustSign = sideY * -moveX;
+				thrustSign *= facing;
 			}
 			float magnitude = movement.magnitude;
-			if (num > 0)
+			if (thrustSign > 0)
 			{
-				float d = Mathf.Pow(this.GetTier().multiplier, 0.5f);
-				PartBase.HandleThrusterPhysics(rigidBody, this.transform.position, this.transform.TransformDirection(new Vector2(0f, -35f * d * magnitude)));
+				float tierFactor = Mathf.Pow(this.GetTier().multiplier, 0.5f);
+				PartBase.HandleThrusterPhysics(rigidBody, this.transform.position, this.transform.TransformDirection(new Vector2(0f, -BASE_THRUST * tierFactor * magnitude)));
 			}
 		}
-		PartBase.HandleThruster(this.thrusterObject, num > 0);
+		PartBase.HandleThruster(this.thrusterObject, thrustSign > 0);
 	}
 }

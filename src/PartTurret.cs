@@ -56,48 +56,48 @@ public class PartTurret : PartBase
 	public override global::System.Collections.Generic.List<Measure> GetOtherMeasures(Tier tier)
 	{
 		global::System.Collections.Generic.List<Measure> otherMeasures = base.GetOtherMeasures(tier);
-		Fireable component = base.GetComponent<Fireable>();
-		otherMeasures.Add(new Measure(Measure.Type.Damage, component.GetTierDamage(tier) * component.shots, Fireable.GetHighestPossibleDamage()));
-		otherMeasures.Add(new Measure(Measure.Type.Speed, Mathf.RoundToInt((float)48 / (float)component.cooldownTicks * 100f), Fireable.GetHighestPossibleRate()));
-		otherMeasures.Add(new Measure(Measure.Type.Spread, Mathf.RoundToInt(component.spread), Fireable.GetGreatestPossibleSpread()));
+		Fireable fireable = base.GetComponent<Fireable>();
+		otherMeasures.Add(new Measure(Measure.Type.Damage, fireable.GetTierDamage(tier) * fireable.shots, Fireable.GetHighestPossibleDamage()));
+		otherMeasures.Add(new Measure(Measure.Type.Speed, Mathf.RoundToInt((float)FiringUtil.TICKS_PER_SECOND / fireable.cooldownTicks * 100f), Fireable.GetHighestPossibleRate()));
+		otherMeasures.Add(new Measure(Measure.Type.Spread, Mathf.RoundToInt(fireable.spread), Fireable.GetGreatestPossibleSpread()));
 		return otherMeasures;
 	}
 
 	protected override void CustomFixedUpdate()
 	{
-		Fireable component = base.GetComponent<Fireable>();
-		Ship shipCode = this.GetShipCode();
-		if (shipCode != null && shipCode.GetFire())
+		Fireable fireable = base.GetComponent<Fireable>();
+		Ship ship = this.GetShipCode();
+		if (ship != null && ship.GetFire())
 		{
 			this.Fire();
 		}
-		float timeSinceLastFired = component.GetTimeSinceLastFired();
+		float timeSinceLastFired = fireable.GetTimeSinceLastFired();
 		Vector3 localPosition = this.gunObject.transform.localPosition;
-		localPosition.y = Mathf.Lerp(-0.125f, 0f, Mathf.Clamp01(timeSinceLastFired / component.cooldown));
+		localPosition.y = Mathf.Lerp(-0.125f, 0f, Mathf.Clamp01(timeSinceLastFired / fireable.cooldown));
 		this.gunObject.transform.localPosition = localPosition;
 	}
 
 	public virtual void Fire()
 	{
-		Fireable component = base.GetComponent<Fireable>();
-		component.Fire();
+		Fireable fireable = base.GetComponent<Fireable>();
+		fireable.Fire();
 	}
 
 	public override void SerializeSpecificData(WriterWrapper writer)
 	{
-		Fireable component = base.GetComponent<Fireable>();
-		int value = FiringUtil.tick - component.lastFiredTick;
-		float value2 = Time.time - component.lastFired;
-		writer.Write(value);
-		writer.Write(value2);
+		Fireable fireable = base.GetComponent<Fireable>();
+		int ticksSinceFired = FiringUtil.tick - fireable.lastFiredTick;
+		float timeSinceFired = Time.time - fireable.lastFired;
+		writer.Write(ticksSinceFired);
+		writer.Write(timeSinceFired);
 	}
 
 	public override void DeserializeSpecificData(ReaderWrapper reader)
 	{
-		Fireable component = base.GetComponent<Fireable>();
-		int num = Util.ClampInt(reader.ReadInt32(), -component.cooldownTicks, component.cooldownTicks);
-		float num2 = Mathf.Clamp(reader.ReadSingle(), -component.cooldown, component.cooldown);
-		component.lastFiredTick = FiringUtil.tick - num;
-		component.lastFired = Time.time - num2;
+		Fireable fireable = base.GetComponent<Fireable>();
+		int ticksSinceFired = Util.ClampInt(reader.ReadInt32(), -fireable.cooldownTicks, fireable.cooldownTicks);
+		float timeSinceFired = Mathf.Clamp(reader.ReadSingle(), -fireable.cooldown, fireable.cooldown);
+		fireable.lastFiredTick = FiringUtil.tick - ticksSinceFired;
+		fireable.lastFired = Time.time - timeSinceFired;
 	}
 }

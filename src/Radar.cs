@@ -31,10 +31,10 @@ public class Radar : MonoBehaviour {
             c.a *= 1 - Mathf.Pow(t, 10);
             float rad = t * beepMaxRad;
             MultiLineRenderer.DrawCircle(beepPos, rad, lineThickness, c);
-            float rad2 = rad - 1;
-            if (rad2 > 0) {
+            float innerRad = rad - 1;
+            if (innerRad > 0) {
                 c.a *= 0.4f;
-                MultiLineRenderer.DrawCircle(beepPos, rad2, lineThickness, c);
+                MultiLineRenderer.DrawCircle(beepPos, innerRad, lineThickness, c);
             }
         }
         if(Ship.local == null) {

@@ -16,11 +16,11 @@ public class Shockwave : MonoBehaviour {
 
 	// Update is called once per frame
 	void Update () {
-		float time; float delta;
+		float time;
 		if(useUnscaledTime) {
-			time = Time.unscaledTime;		delta = Time.unscaledDeltaTime;
+			time = Time.unscaledTime;
 		} else {
-			time = Time.time;				delta = Time.deltaTime;
+			time = Time.time;
 		}
 		float t = time - startTime;
 		// With the defaults, 0.075 s gives lifeFrac 0.5, so scale is 10 and alpha is half of
@@ -42,7 +42,7 @@ public class Shockwave : MonoBehaviour {
 
 	public static Shockwave CreateShockwave(Vector2 pos, float intensity) {
 		GameObject prefab = ResourceLoader.prefabShockwave;
-		GameObject shockwaveGo = (GameObject)Instantiate(prefab, pos, Quaternion.identity);
+		GameObject shockwaveGo = Instantiate(prefab, pos, Quaternion.identity);
 		Shockwave shockwave = shockwaveGo.GetComponent<Shockwave>();
 		shockwave.intensity = intensity;
 		shockwave.startTime = Time.time;
