@@ -63,19 +63,19 @@ public class Blueprint {
         if (n == bps.Length) {
             return buffer;
         } else {
-            Blueprint[] array = new Blueprint[n];
-            Array.Copy(buffer, array, n);
-            return array;
+            Blueprint[] trimmed = new Blueprint[n];
+            Array.Copy(buffer, trimmed, n);
+            return trimmed;
         }
     }
 
     public static Blueprint[] CloneToAggressives(Blueprint[] bps) {
-        Blueprint[] array = new Blueprint[bps.Length];
+        Blueprint[] aggressives = new Blueprint[bps.Length];
         for (int i = 0; i < bps.Length; i++) {
-            array[i] = bps[i].CloneToAggressive();
+            aggressives[i] = bps[i].CloneToAggressive();
         }
 
-        return array;
+        return aggressives;
     }
 
     public static void Initialize() {
@@ -85,7 +85,7 @@ public class Blueprint {
             '\r'
         }, StringSplitOptions.RemoveEmptyEntries);
 
-        Dictionary<string, Blueprint[]> dictionary = new Dictionary<string, Blueprint[]>();
+        Dictionary<string, Blueprint[]> blueprintsByKey = new Dictionary<string, Blueprint[]>();
 
         string lastKey = string.Empty;
         bool lastAggressive = false;
@@ -93,7 +93,7 @@ public class Blueprint {
 
         foreach (string line in lines) {
             if (line.StartsWith("[P]") || line.StartsWith("[A]")) {
-                if (blueprintList != null) dictionary.Add(lastKey, blueprintList.ToArray());
+                if (blueprintList != null) blueprintsByKey.Add(lastKey, blueprintList.ToArray());
 
                 if (line.StartsWith("[P]")) lastAggressive = false;
                 else lastAggressive = true;
@@ -101,8 +101,8 @@ public class Blueprint {
                 lastKey = line.Substring(3);
                 blueprintList = new List<Blueprint>();
             } else {
-                string[] a = split(line, "//");
-                string commentlessLine = a[0];
+                string[] commentSplit = split(line, "//");
+                string commentlessLine = commentSplit[0];
 
                 string[] blocks = split(commentlessLine, ' ');
                 Datum[] data = new Datum[blocks.Length];
@@ -119,26 +119,26 @@ public class Blueprint {
                     data[i] = new Datum(prefab, x, y, rotation);
                 }
 
-                Blueprint item = new Blueprint(data, lastAggressive);
-                blueprintList.Add(item);
+                Blueprint blueprint = new Blueprint(data, lastAggressive);
+                blueprintList.Add(blueprint);
             }
         }
 
-        if (blueprintList != null) dictionary.Add(lastKey, blueprintList.ToArray());
+        if (blueprintList != null) blueprintsByKey.Add(lastKey, blueprintList.ToArray());
 
-        bpNonHostile = dictionary["nh"];
-        bpLevel1P = dictionary["l1p"];
+        bpNonHostile = blueprintsByKey["nh"];
+        bpLevel1P = blueprintsByKey["l1p"];
         bpLevel1A = CloneToAggressives(bpLevel1P);
-        bpLevel2 = dictionary["l2"];
-        bpLevel3 = dictionary["l3"];
+        bpLevel2 = blueprintsByKey["l2"];
+        bpLevel3 = blueprintsByKey["l3"];
 
         bpLevel1S = CloneToShotguns(bpLevel1A);
         bpLevel2S = CloneToShotguns(bpLevel2);
         bpLevel3S = CloneToShotguns(bpLevel3);
 
-        bpShield = dictionary["sh"];
-        bpRailgun = dictionary["rg"];
-        bpSpecialty = dictionary["sp"];
+        bpShield = blueprintsByKey["sh"];
+        bpRailgun = blueprintsByKey["rg"];
+        bpSpecialty = blueprintsByKey["sp"];
     }
 
     static string[] split(string text, string splitter) {

@@ -63,10 +63,10 @@ public class Buff : MonoBehaviour
 		// Builds the reverse map; Add throws if two code names share a prefab.
 		foreach (KeyValuePair<string, GameObject> kvp in prefabsByCodeName)
 		{
-			string key = kvp.Key;
-			GameObject value = kvp.Value;
+			string codeName = kvp.Key;
+			GameObject prefab = kvp.Value;
 
-			codeNamesByPrefab.Add(value, key);
+			codeNamesByPrefab.Add(prefab, codeName);
 		}
 	}
 

@@ -35,10 +35,10 @@ public class Case : MonoBehaviour {
 		Case.IncRot(this.inner, this.speed * Time.deltaTime);
 		Case.IncRot(this.outer, -this.speed * Time.deltaTime);
 
-		Material material = this.questionMark1.GetComponent<Renderer>().material;
-		Material material2 = this.questionMark2.GetComponent<Renderer>().material;
-		material.SetTextureOffset("_Alpha", new Vector2(Time.time * 5f, 0f));
-		material2.SetTextureOffset("_Alpha", new Vector2(Time.time * -3f - 2f, 0f));
+		Material mark1Material = this.questionMark1.GetComponent<Renderer>().material;
+		Material mark2Material = this.questionMark2.GetComponent<Renderer>().material;
+		mark1Material.SetTextureOffset("_Alpha", new Vector2(Time.time * 5f, 0f));
+		mark2Material.SetTextureOffset("_Alpha", new Vector2(Time.time * -3f - 2f, 0f));
 
 		if (Ship.local != null && Vector2.Distance(Ship.local.transform.position, this.transform.position) < 5f) {
 			this.TryAddGuide();
@@ -53,9 +53,9 @@ public class Case : MonoBehaviour {
 	}
 
 	private static void IncRot(GameObject target, float deltaDegrees) {
-		Vector3 vector = target.transform.localEulerAngles;
-		vector.z += deltaDegrees;
-		target.transform.localEulerAngles = vector;
+		Vector3 angles = target.transform.localEulerAngles;
+		angles.z += deltaDegrees;
+		target.transform.localEulerAngles = angles;
 	}
 		
 	public void OnClick() {
@@ -71,7 +71,7 @@ public class Case : MonoBehaviour {
 				Vector2 normalized = Random.insideUnitCircle.normalized;
 				this.sparks.transform.localPosition = normalized * 1.3f;
 				Vector3 eulerAngles = this.sparks.transform.eulerAngles;
-				eulerAngles.z = Mathf.Atan2(normalized.y, normalized.x) * 57.29578f + 180f + Random.Range(10f, 50f);
+				eulerAngles.z = Mathf.Atan2(normalized.y, normalized.x) * Mathf.Rad2Deg + 180f + Random.Range(10f, 50f);
 				this.sparks.transform.eulerAngles = eulerAngles;
 				this.sparks.GetComponent<ParticleSystem>().Emit(1);
 			}
@@ -115,14 +115,14 @@ public class Case : MonoBehaviour {
 			new ItemCash(125),
 			new ItemCash(150)
 		};
-		Item[] array = new Item[] { 
+		Item[] premiumDrops = new Item[] { 
 			ItemPart.NewTurret(3),
 			ItemPart.NewShield(3),
 			ItemPart.NewBattery(3),
 			ItemPart.NewRailgun(3),
 			ItemPart.NewShotgun(3)
 		};
-		Item[] array2 = new Item[] { 
+		Item[] spinnerOnlyItems = new Item[] { 
 			ItemPart.NewBlock(3), 
 			ItemPart.NewTurret(2),
 			ItemPart.NewThruster(3),
@@ -133,12 +133,12 @@ public class Case : MonoBehaviour {
 			new ItemCash(50), 
 			new ItemCash(75)
 		};
-		Case.allDrops = new Item[Case.prePremiumDrops.Length + array.Length];
+		Case.allDrops = new Item[Case.prePremiumDrops.Length + premiumDrops.Length];
 		System.Array.Copy(Case.prePremiumDrops, 0, Case.allDrops, 0, Case.prePremiumDrops.Length);
-		System.Array.Copy(array, 0, Case.allDrops, Case.prePremiumDrops.Length, array.Length);
-		Case.allItems = new Item[Case.allDrops.Length + array2.Length];
+		System.Array.Copy(premiumDrops, 0, Case.allDrops, Case.prePremiumDrops.Length, premiumDrops.Length);
+		Case.allItems = new Item[Case.allDrops.Length + spinnerOnlyItems.Length];
 		System.Array.Copy(Case.allDrops, 0, Case.allItems, 0, Case.allDrops.Length);
-		System.Array.Copy(array2, 0, Case.allItems, Case.allDrops.Length, array2.Length);
+		System.Array.Copy(spinnerOnlyItems, 0, Case.allItems, Case.allDrops.Length, spinnerOnlyItems.Length);
 	}
 
 	public static Item GenerateItem(bool isPrize) {

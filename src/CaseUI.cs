@@ -46,7 +46,7 @@ public class CaseUI : MonoBehaviour {
 	private const float holdDur = 0.3f;
 	private const float accelDur = 1f;
 
-	private Case Case;
+	private Case currentCase;
 	private Item lastKnownPrize;
 
 	private bool isSlowingDown;
@@ -56,41 +56,40 @@ public class CaseUI : MonoBehaviour {
 	}
 
 	private void FillSlot(GameObject slot, Item item) {
-		foreach (Transform transform in slot.transform) {
-			UnityEngine.Object.Destroy(transform.gameObject);
+		foreach (Transform child in slot.transform) {
+			UnityEngine.Object.Destroy(child.gameObject);
 		}
 		item.CreateIcon(slot.transform);
 	}
 
 	public void FixSlots() {
 		float left = this.left + slotWidth / 2;
-		var num = left - offset - Util.Mod(left, slotWidth);
-		var node = (LinkedListNode<GameObject>) null;
-		node = this.slots.First;
-		GameObject gameObject = null;
-		while (num <= right + slotWidth / 2) {
-			GameObject gameObject2 = null;
+		var slotX = left - offset - Util.Mod(left, slotWidth);
+		var node = this.slots.First;
+		GameObject centerSlot = null;
+		while (slotX <= right + slotWidth / 2) {
+			GameObject slot;
 			if (node != null)  {
-				gameObject2 = node.Value;
+				slot = node.Value;
 			} else {
-				gameObject2 = (GameObject) UnityEngine.Object.Instantiate(slotPrefab, this.slotsPanel.transform, false);
-				this.slots.AddLast(gameObject2);
+				slot = UnityEngine.Object.Instantiate(slotPrefab, this.slotsPanel.transform, false);
+				this.slots.AddLast(slot);
 				node = this.slots.Last;
-				this.FillSlot(gameObject2, Case.GenerateItem(false));
+				this.FillSlot(slot, Case.GenerateItem(false));
 			}
-			gameObject2.SetActive(true);
+			slot.SetActive(true);
 
 
-			if (gameObject == null && num > -slotWidth / 2) {
-				gameObject = gameObject2;
+			if (centerSlot == null && slotX > -slotWidth / 2) {
+				centerSlot = slot;
 			}
 			Color color = slotPrefab.GetComponent<Image>().color;
-			gameObject2.GetComponent<Image>().color = (gameObject == gameObject2 && this.isSpinning && this.isSlowingDown) ? Color.Lerp(this.highlightColor, color, speed / 2000f) : color;
-			RectTransform component = gameObject2.GetComponent<RectTransform>();
-			Vector2 localPosition = component.localPosition;
-			localPosition.x = num;
-			component.localPosition = localPosition;
-			num += slotWidth;
+			slot.GetComponent<Image>().color = (centerSlot == slot && this.isSpinning && this.isSlowingDown) ? Color.Lerp(this.highlightColor, color, speed / 2000f) : color;
+			RectTransform slotRect = slot.GetComponent<RectTransform>();
+			Vector2 localPosition = slotRect.localPosition;
+			localPosition.x = slotX;
+			slotRect.localPosition = localPosition;
+			slotX += slotWidth;
 			node = node.Next;
 		}
 		while (node != null) {
@@ -107,12 +106,12 @@ public class CaseUI : MonoBehaviour {
 				offset -= slotWidth;
 				if (slots.Count > 1)
 				{
-					var node = (LinkedListNode<GameObject>) slots.First;
+					var node = slots.First;
 					slots.RemoveFirst();
 					slots.AddLast(node);
 					if (!targetSlotFilled && dist + right + slotWidth >= targetDist)
 					{
-						this.FillSlot(node.Value, Case.prize);
+						this.FillSlot(node.Value, currentCase.prize);
 						targetSlotFilled = true;
 					}
 					else
@@ -125,7 +124,7 @@ public class CaseUI : MonoBehaviour {
 			while (offset <= 0f) {
 				offset += slotWidth;
 				if (this.slots.Count > 1) {
-					var node = (LinkedListNode<GameObject>) this.slots.Last;
+					var node = this.slots.Last;
 					this.slots.RemoveLast();
 					this.slots.AddFirst(node);
 					this.FillSlot(node.Value, Case.GenerateItem(false));
@@ -138,8 +137,8 @@ public class CaseUI : MonoBehaviour {
 		if (isSpinning) {
 			Finish();
 		}
-		if (c != Case) {
-			Case = c;
+		if (c != currentCase) {
+			currentCase = c;
 			lastKnownPrize = c.prize;
 			Finish();
 		}
@@ -154,7 +153,7 @@ public class CaseUI : MonoBehaviour {
 		if (isSpinning) {
 			return;
 		}
-		Case c = Case;
+		Case c = currentCase;
 		if (c == null) {
 			return;
 		}
@@ -167,7 +166,7 @@ public class CaseUI : MonoBehaviour {
 	}
 
 	private void Spin() {
-		Case c = Case;
+		Case c = currentCase;
 		lastKnownPrize = c.prize;
 		c.prize = Case.GenerateItem(true);
 		speed = 0f;
@@ -180,13 +179,13 @@ public class CaseUI : MonoBehaviour {
 	}
 
 	private bool SlowDown(float mod) {
-		float num = speed * speedDampen * Time.unscaledDeltaTime * mod;
-		float num2 = Mathf.Abs(num);
-		if (num2 > Mathf.Abs(this.speed)) {
+		float speedDrop = speed * speedDampen * Time.unscaledDeltaTime * mod;
+		float speedDropSize = Mathf.Abs(speedDrop);
+		if (speedDropSize > Mathf.Abs(this.speed)) {
 			speed = 0f;
 			return true;
 		}
-		speed -= num;
+		speed -= speedDrop;
 		return false;
 	}
 
@@ -195,9 +194,9 @@ public class CaseUI : MonoBehaviour {
 		if (item is ItemPart) {
 			ItemPart itemPart = (ItemPart) item;
 			Color color = Tier.tiers[itemPart.tierLevel].color;
-			string text2 = "<color=#" + ColorUtility.ToHtmlStringRGBA(color) + ">";
+			string colorTag = "<color=#" + ColorUtility.ToHtmlStringRGBA(color) + ">";
 			text = itemPart.partPrefab.GetComponent<PartBase>().GetDisplayName();
-			text = "a " + text2 + "Tier-" + (itemPart.tierLevel + 1) + " " + text + "</color>";
+			text = "a " + colorTag + "Tier-" + (itemPart.tierLevel + 1) + " " + text + "</color>";
 		} else if (item is ItemCash) {
 			ItemCash itemCash = (ItemCash) item;
 			text = "<color=#DFDA34FF>" + itemCash.cash + " coins</color>";
@@ -206,23 +205,23 @@ public class CaseUI : MonoBehaviour {
 	}
 
 	private void UpdateSubPanels() {
-		Case c = Case;
+		Case c = currentCase;
 		Item item = lastKnownPrize;
 		if (item != null) {
 			subPanelRegular.SetActive(false);
 			subPanelRespin.SetActive(true);
-			bool flag = c.respins > 0;
+			bool hasRespins = c.respins > 0;
 			string youFoundMessage = GetYouFoundMessage(item);
 			respinText.text = string.Concat(new object[] {
 				youFoundMessage,
 				"\nThis case has ",
-				flag ? ("" + c.respins) : "no",
+				hasRespins ? ("" + c.respins) : "no",
 				" respin",
 				(c.respins != 1) ? "s" : ""
 			});
-			respinButton.interactable = flag;
-			respinButton.GetComponent<CanvasGroup>().alpha = (flag ? 1f : 0.2f);
-			if (!flag) {
+			respinButton.interactable = hasRespins;
+			respinButton.GetComponent<CanvasGroup>().alpha = (hasRespins ? 1f : 0.2f);
+			if (!hasRespins) {
 				respinButton.GetComponent<PulsingButton>().ComeToAStop();
 			}
 			FillSlot(displaySlot, item);
@@ -242,7 +241,7 @@ public class CaseUI : MonoBehaviour {
 			dist = targetDist;
 			isSpinning = false;
 			isSlowingDown = false;
-			lastKnownPrize = Case.prize;
+			lastKnownPrize = currentCase.prize;
 			Util.DelayedAction(0.5f, () => {
 				UpdateSubPanels();
 			});
@@ -256,14 +255,14 @@ public class CaseUI : MonoBehaviour {
 		} else if (time < 0.5f) {
 			this.SlowDown(1f);
 		} else if (isSpinning) {
-			float num = speed;
-			float num2 = targetDist - dist;
-			speed += num2 * 0.9f * Time.unscaledDeltaTime;
+			float prevSpeed = speed;
+			float distLeft = targetDist - dist;
+			speed += distLeft * 0.9f * Time.unscaledDeltaTime;
 			this.SlowDown(1f);
 			if (speed < 5f && dist < targetDist) {
 				speed = 5f;
 			}
-			if (speed - num < 0f) {
+			if (speed - prevSpeed < 0f) {
 				isSlowingDown = true;
 			}
 		}
@@ -282,7 +281,7 @@ public class CaseUI : MonoBehaviour {
 	}
 
 	public void TryClaim() {
-		Case c = Case;
+		Case c = currentCase;
 		if (c == null || c.claimed) {
 			return;
 		}

@@ -76,11 +76,11 @@ public class DisplayUpdator : MonoBehaviour {
 			Measure measureOfOtherStat = measureList[i];
 			// Each extra stat bar is a copy of the health bar, appended in list order; the notes
 			// line is then moved below them.
-			GameObject gameObject = (GameObject)Instantiate(healthMeasureUI.gameObject, detailsContainer);
-			MeasureUI measureUI = gameObject.GetComponent<MeasureUI>();
+			GameObject measureObject = Instantiate(healthMeasureUI.gameObject, detailsContainer);
+			MeasureUI measureUI = measureObject.GetComponent<MeasureUI>();
 			otherMeasureUIs[i] = measureUI;
 			measureUI.Fix(measureOfOtherStat, tier.colorUI, tier.colorText);
-			gameObject.transform.SetAsLastSibling();
+			measureObject.transform.SetAsLastSibling();
 		}
 		textNotes.text = prefabPart.GetRequiresBattery() ? "*requires battery" : string.Empty;
 		textNotes.transform.SetAsLastSibling();
@@ -101,9 +101,9 @@ public class DisplayUpdator : MonoBehaviour {
 		}
 		GameObject itemSlot = panel.itemSlots[tier.level];
 		Transform iconTransform = itemSlot.transform.GetChild(0);
-		PulsingButton p = iconTransform.transform.GetChild(0).gameObject.GetComponent<PulsingButton>();
-		if(p != null) {
-			p.SelfDestruct();
+		PulsingButton pulse = iconTransform.transform.GetChild(0).gameObject.GetComponent<PulsingButton>();
+		if(pulse != null) {
+			pulse.SelfDestruct();
 		}
 	}
 	

@@ -65,9 +65,9 @@ public class Main : MonoBehaviour {
             if (Input.GetKeyDown("l")) Debug.Log(Physics2D.OverlapCircle(Camera.main.ScreenToWorldPoint(Input.mousePosition), 1, LayerMask.GetMask("Solid Bounding Circle")));
             if (Input.GetKeyDown("p")) RandomSpawner.GiveXP(100);
 
-            if (Input.GetKeyDown("g")) Guide.AddDragging(3, () => (Vector2)Ship.local.transform.position, () => new Vector2(0, 0));
-            if (Input.GetKeyDown("h")) Guide.AddTouch(3, () => (Vector2)Ship.local.transform.position);
-            if (Input.GetKeyDown("i")) Guide.AddUITouch(3, () => (Vector2)CoinController.walletValueUIs.transform.position);
+            if (Input.GetKeyDown("g")) Guide.AddDragging(3, () => Ship.local.transform.position, () => new Vector2(0, 0));
+            if (Input.GetKeyDown("h")) Guide.AddTouch(3, () => Ship.local.transform.position);
+            if (Input.GetKeyDown("i")) Guide.AddUITouch(3, () => CoinController.walletValueUIs.transform.position);
         }
 
         UpdateBatteryUI();
@@ -240,7 +240,7 @@ public class Main : MonoBehaviour {
             foreach (var item in ship.joints) {
                 // item.Key is the joint data
                 JointData data = item.Key;
-                Vector3 localPos = (Vector3)data.pos;
+                Vector3 localPos = data.pos;
                 Gizmos.DrawSphere(shipObject.transform.TransformPoint(localPos), 0.05f);
             }
         }

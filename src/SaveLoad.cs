@@ -46,20 +46,20 @@ public class SaveLoad {
         shipObj.name = "Ship [Player]";
         ship.MountPart(ResourceLoader.prefabPartCore, new Vector2i(0, 0), 0);
 
-        PartBase b1 = PartBase.SpawnLonePart(ResourceLoader.prefabPartBlock, new Vector2(10, 0), null, null);
-        b1.GetComponent<Rigidbody2D>().velocity = new Vector2(-6, 0);
+        PartBase block1 = PartBase.SpawnLonePart(ResourceLoader.prefabPartBlock, new Vector2(10, 0), null, null);
+        block1.GetComponent<Rigidbody2D>().velocity = new Vector2(-6, 0);
         
-        PartBase b2 = PartBase.SpawnLonePart(ResourceLoader.prefabPartBlock, new Vector2(-10, 0), null, null);
-        b2.GetComponent<Rigidbody2D>().velocity = new Vector2(6, 0);
+        PartBase block2 = PartBase.SpawnLonePart(ResourceLoader.prefabPartBlock, new Vector2(-10, 0), null, null);
+        block2.GetComponent<Rigidbody2D>().velocity = new Vector2(6, 0);
         
-        PartBase t1 = PartBase.SpawnLonePart(ResourceLoader.prefabPartTurret, new Vector2(0, 10), null, null);
-        t1.GetComponent<Rigidbody2D>().velocity = new Vector2(0, -6);
+        PartBase turret = PartBase.SpawnLonePart(ResourceLoader.prefabPartTurret, new Vector2(0, 10), null, null);
+        turret.GetComponent<Rigidbody2D>().velocity = new Vector2(0, -6);
         
-        PartBase th1 = PartBase.SpawnLonePart(ResourceLoader.prefabPartThruster, new Vector2(-1.4f, -10), null, Quaternion.Euler(0, 0, 180));
-        th1.GetComponent<Rigidbody2D>().velocity = new Vector2(0, 6);
+        PartBase thruster1 = PartBase.SpawnLonePart(ResourceLoader.prefabPartThruster, new Vector2(-1.4f, -10), null, Quaternion.Euler(0, 0, 180));
+        thruster1.GetComponent<Rigidbody2D>().velocity = new Vector2(0, 6);
         
-        PartBase th2 = PartBase.SpawnLonePart(ResourceLoader.prefabPartThruster, new Vector2(1.4f, -10), null, Quaternion.Euler(0, 0, 180));
-        th2.GetComponent<Rigidbody2D>().velocity = new Vector2(0, 6);
+        PartBase thruster2 = PartBase.SpawnLonePart(ResourceLoader.prefabPartThruster, new Vector2(1.4f, -10), null, Quaternion.Euler(0, 0, 180));
+        thruster2.GetComponent<Rigidbody2D>().velocity = new Vector2(0, 6);
 
         fieldNumGames++;
     }
@@ -229,9 +229,9 @@ public class SaveLoad {
 
         Ship[] allShipsInScene = GameObject.FindObjectsOfType<Ship>();
         LinkedList<Ship> enemies = new LinkedList<Ship>();
-        foreach (Ship s in allShipsInScene) {
-            if (!s.isPlayer) {
-                enemies.AddLast(s);
+        foreach (Ship ship in allShipsInScene) {
+            if (!ship.isPlayer) {
+                enemies.AddLast(ship);
             }
         }
         WriterWrapper enemyShips = new WriterWrapper().WriteEnemyShips(enemies);
@@ -240,15 +240,15 @@ public class SaveLoad {
 
         PartBase[] allPartsInScene = GameObject.FindObjectsOfType<PartBase>();
         LinkedList<PartBase> loneParts = new LinkedList<PartBase>();
-        foreach (PartBase a in allPartsInScene) {
+        foreach (PartBase part in allPartsInScene) {
             // A part broken this frame is destroyed only at its end, so it is left out.
-            if (a.GetIsLone() && a.health > 0) {
-                loneParts.AddLast(a);
+            if (part.GetIsLone() && part.health > 0) {
+                loneParts.AddLast(part);
             }
         }
-        WriterWrapper loudParts = new WriterWrapper().WriteLoneParts(loneParts);
-        byte[] loudPartBytes = loudParts.FlushAndReturn();
-        gameFile.SetBytes("loneParts", loudPartBytes);
+        WriterWrapper lonePartsWriter = new WriterWrapper().WriteLoneParts(loneParts);
+        byte[] lonePartBytes = lonePartsWriter.FlushAndReturn();
+        gameFile.SetBytes("loneParts", lonePartBytes);
 
         gameFile.SetInt("numPartsConnectedThisGame", fieldNumPartsConnectedThisGame);
 
