@@ -2,7 +2,7 @@ using UnityEngine;
 
 public class AI : MonoBehaviour {
     const float TARGET_POS_OFF_MAX = 1.5f;
-    const float IMPOVE_AIM_FREQUENCY = 0.4f; //s
+    const float IMPROVE_AIM_INTERVAL = 0.4f; //s
     const float IMPROVE_AIM_FRACTION = 0.75f;
 
     public GameObject target { get; private set; }
@@ -140,7 +140,7 @@ public class AI : MonoBehaviour {
     void ImproveAim() {
         float timeSinceLastImprove = Time.time - lastTimeAimImproved;
 
-        if (timeSinceLastImprove > IMPOVE_AIM_FREQUENCY) {
+        if (timeSinceLastImprove > IMPROVE_AIM_INTERVAL) {
             lastTimeAimImproved = Time.time;
             
             Vector2 diff = targetPos - accurateTargetPos;

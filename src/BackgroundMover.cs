@@ -60,7 +60,7 @@ public class BackgroundMover : MonoBehaviour
                 {
                     if (i != 0 || j != 0)
                     {
-                        layers[i, j] = (GameObject) Instantiate(layer, (Vector3)startOff + new Vector3(-totalWidth / 2 + layerWidth * (0.5f + i), -totalHeight / 2 + layerHeight * (0.5f + j), z), layer.transform.rotation);
+                        layers[i, j] = Instantiate(layer, (Vector3)startOff + new Vector3(-totalWidth / 2 + layerWidth * (0.5f + i), -totalHeight / 2 + layerHeight * (0.5f + j), z), layer.transform.rotation);
                         layers[i, j].transform.SetParent(transform);
                     }
                 }

@@ -52,7 +52,6 @@ public class BatteryRequiredMessage : MonoBehaviour {
         {
             foreach (var part in ship.parts.Values)
             {
-                var go = part.gameObject;
                 if (part.GetRequiresBattery())
                     OfferNameToDisplay(part.GetDisplayName());
             }

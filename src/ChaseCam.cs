@@ -130,14 +130,14 @@ public class ChaseCam : MonoBehaviour {
 				coin.GetComponent<Coin>().UpdateBeforeCamera();
 			}
 		}
-		float num = this.shakeVel.magnitude;
-		num = Mathf.Max(0f, num - num * 5f * delta);
-		this.shakeVel = this.shakeVel.normalized * num;
-		float d = Mathf.Sin(time * 85f);
-		this.shakePos = this.shakeVel * d;
+		float shakeStrength = this.shakeVel.magnitude;
+		shakeStrength = Mathf.Max(0f, shakeStrength - shakeStrength * shakeDampen * delta);
+		this.shakeVel = this.shakeVel.normalized * shakeStrength;
+		float wave = Mathf.Sin(time * shakeSpeed);
+		this.shakePos = this.shakeVel * wave;
 
 
-		this.aberration = Mathf.Max(0f, this.aberration - this.aberration * 20f * delta);
+		this.aberration = Mathf.Max(0f, this.aberration - this.aberration * aberrationDampen * delta);
 		ChromaticAberrationModel chromaticAberration = Main.instance.GetComponent<PostProcessingBehaviour>().profile.chromaticAberration;
 		var setting = chromaticAberration.settings;
 		setting.intensity = Mathf.Clamp(aberration,0f,0.2f) / 0.2f * 30f;
@@ -147,26 +147,26 @@ public class ChaseCam : MonoBehaviour {
 		if (this.target != null) {
 			this.dest = this.target.transform.position;
 		}
-		Vector2 b = this.dest - this.regularPos;
+		Vector2 toDest = this.dest - this.regularPos;
 		this.vel -= this.vel * ChaseCam.Kd * delta;
-		this.vel += b * ChaseCam.Kp * delta;
+		this.vel += toDest * ChaseCam.Kp * delta;
 		this.regularPos += this.vel * delta;
 		float z = this.actualPos.z;
 		this.actualPos = (Vector3) this.regularPos + (Vector3) this.shakePos;
 		this.actualPos.z = z;
 
-		Camera component = base.GetComponent<Camera>();
-		Ship local = Ship.local;
-		if (local != null) {
+		Camera cam = base.GetComponent<Camera>();
+		Ship ship = Ship.local;
+		if (ship != null) {
 			if (base.GetComponent<DraggingController>().isDraggingAnything) {
 				this.buildMode = true;
-			} else if (local.GetMovement() != Vector2.zero || local.GetFire()) {
+			} else if (ship.GetMovement() != Vector2.zero || ship.GetFire()) {
 				this.buildMode = false;
 			}
 		}
 		this.regularSize = this.CalculateDestSize();
-		float num2 = (this.regularSize <= component.orthographicSize) ? 3f : 3f;
-		float num3 = Mathf.Lerp(component.orthographicSize, this.regularSize, num2 * delta);
+		float zoomRate = (this.regularSize <= cam.orthographicSize) ? zoomInRate : zoomOutRate;
+		float size = Mathf.Lerp(cam.orthographicSize, this.regularSize, zoomRate * delta);
 
 		if (this.isPeeking) {
 			float t = Time.unscaledTime - this.peekStartTime;
@@ -177,31 +177,31 @@ public class ChaseCam : MonoBehaviour {
 				float peekness;
 				if (t <= this.peekTransTime || t >= dur - this.peekTransTime) {
 					if (t <= this.peekTransTime) {
-						peekness = 0.5f - 0.5f * Mathf.Cos(t / this.peekTransTime * 3.1415927f);
+						peekness = 0.5f - 0.5f * Mathf.Cos(t / this.peekTransTime * Mathf.PI);
 					} else {
-						peekness = 0.5f - 0.5f * Mathf.Cos((dur - t) / this.peekTransTime * 3.1415927f);
+						peekness = 0.5f - 0.5f * Mathf.Cos((dur - t) / this.peekTransTime * Mathf.PI);
 					}
 				} else {
 					peekness = 1;
 				}
 				this.actualPos = Vector3.Lerp(this.actualPos, this.peekPos, peekness);
-				num3 = Mathf.Lerp(num3, this.peekSize, peekness);
+				size = Mathf.Lerp(size, this.peekSize, peekness);
 			}
 		}
 
 		base.transform.position = this.actualPos;
-		component.orthographicSize = num3;
+		cam.orthographicSize = size;
 
 		BackgroundMover.LateFixedUpdateAllBackgroundMovers();
 	}
 		
 	private float CalculateDestSize() {
-		float @float = SaveLoad.metaFile.GetFloat("optionZoom");
+		float zoomOption = SaveLoad.metaFile.GetFloat("optionZoom");
 		if (this.buildMode) {
-			return this.minSize * (1f + @float);
+			return this.minSize * (1f + zoomOption);
 		}
-		float num = vel.magnitude;
-		return Mathf.Lerp(this.minSize * (1f + @float), 10f * (1f + @float * 0.2f), num / ChaseCam.sizeMaxExpectedVel);
+		float speed = vel.magnitude;
+		return Mathf.Lerp(this.minSize * (1f + zoomOption), maxSize * (1f + zoomOption * 0.2f), speed / ChaseCam.sizeMaxExpectedVel);
 	}
 		
 	public Vector3 ViewportToWorldPoint2(Vector2 viewport) {

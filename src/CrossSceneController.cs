@@ -10,8 +10,8 @@ public class CrossSceneController : MonoBehaviour {
 	private void Awake() {
 		SaveLoad.Initialize();
 		Debug.Log("[XSC]:initialized");
-		PostProcessingBehaviour component = Camera.main.GetComponent<PostProcessingBehaviour>();
-		ChromaticAberrationModel chromaticAberration = component.profile.chromaticAberration;
+		PostProcessingBehaviour postProcessing = Camera.main.GetComponent<PostProcessingBehaviour>();
+		ChromaticAberrationModel chromaticAberration = postProcessing.profile.chromaticAberration;
 		var setting = chromaticAberration.settings;
 		setting.intensity = 0f;
 		chromaticAberration.settings = setting;

@@ -129,7 +129,7 @@ public class DPad : MonoBehaviour {
         stick.GetComponent<RectTransform>().anchoredPosition = (pos);
     }
 
-    Vector2 GetSticKPos()
+    Vector2 GetStickPos()
     {
         var result = stick.GetComponent<RectTransform>().anchoredPosition;
         result.Scale(toPadRatio);

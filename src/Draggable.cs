@@ -78,11 +78,11 @@ public class Draggable : MonoBehaviour {
             float bestDiff = float.PositiveInfinity;
             float bestTargetLocalAng = 0;
 
-            foreach (Vector2 v in dragPoints) {
-                Vector2 normalized = v.normalized;
+            foreach (Vector2 dragPoint in dragPoints) {
+                Vector2 normalized = dragPoint.normalized;
                 Vector2 worldDir = gameObject.transform.TransformDirection(normalized);
-                float aWorldAng = Mathf.Atan2(worldDir.y, worldDir.x) * Mathf.Rad2Deg;
-                float diffAng = Util.FixEulerAng(aWorldAng - globalAng);
+                float worldAng = Mathf.Atan2(worldDir.y, worldDir.x) * Mathf.Rad2Deg;
+                float diffAng = Util.FixEulerAng(worldAng - globalAng);
                 if (Mathf.Abs(diffAng) < Mathf.Abs(bestDiff)) {
                     bestDiff = diffAng;
                     bestTargetLocalAng = Mathf.Atan2(normalized.y, normalized.x) * Mathf.Rad2Deg;
@@ -106,8 +106,8 @@ public class Draggable : MonoBehaviour {
     public Vector2 GetWorldDragPos() {
         Vector2 cumul = Vector3.zero;
         float count = 0;
-        foreach (Vector2 v in localDragPoints) {
-            cumul += v;
+        foreach (Vector2 point in localDragPoints) {
+            cumul += point;
             count++;
         }
 

@@ -103,8 +103,8 @@ public class DraggablePart : Draggable {
                         JointData thatJointData = kv.Key;
                         PartBase thatPart = kv.Value;
                         Vector2 thatJointLoc = shipObject.transform.TransformPoint(thatJointData.pos);
-                        float dist = (thisJointLoc - thatJointLoc).sqrMagnitude;
-                        if (dist < JOINT_MAX_DIST_SQ) {
+                        float distSq = (thisJointLoc - thatJointLoc).sqrMagnitude;
+                        if (distSq < JOINT_MAX_DIST_SQ) {
                             lines.Add(thisJointLoc);
                             lines.Add(thatJointLoc);
                             hasAConnection = true;

@@ -85,8 +85,6 @@ public class DraggingController : MonoBehaviour {
     }
 
     private void UpdateDragging() {
-        float dt = Time.deltaTime;
-
         LinkedList<PersistentTouch> cleanup = new LinkedList<PersistentTouch>();
 
         foreach (KeyValuePair<PersistentTouch, Draggable> kv in partsDragging) {

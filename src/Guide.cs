@@ -145,26 +145,26 @@ public class Guide : MonoBehaviour
                     // never candidates.
                     GameObject[] gameObjects = UnityEngine.SceneManagement.SceneManager.GetActiveScene().GetRootGameObjects();
 
-                    PartBase onlyLockerPart = null;
+                    PartBase nearestPart = null;
                     float shortestDist = 0f;
-                    foreach (GameObject gameObject in gameObjects)
+                    foreach (GameObject rootObject in gameObjects)
                     {
-                        if (gameObject.GetComponent<PartBlock>() != null)
+                        if (rootObject.GetComponent<PartBlock>() != null)
                         {
                             // Select part if it's a locker part, and if it's the least distant so far
 
-                            float distTemp = Vector2.Distance(gameObject.transform.position, playerShipCore.transform.position);
+                            float candidateDist = Vector2.Distance(rootObject.transform.position, playerShipCore.transform.position);
 
                             // The first candidate is always taken; later ones replace it only when
                             // strictly closer, so ties keep the earlier one.
-                            if (onlyLockerPart == null || distTemp < shortestDist)
+                            if (nearestPart == null || candidateDist < shortestDist)
                             {
-                                onlyLockerPart = gameObject.GetComponent<PartBase>();
-                                shortestDist = distTemp;
+                                nearestPart = rootObject.GetComponent<PartBase>();
+                                shortestDist = candidateDist;
                             }
                         }
                     }
-                    part = onlyLockerPart;
+                    part = nearestPart;
                 }
 
                 // Validate selected part

@@ -18,10 +18,10 @@ public class ListFiller : MonoBehaviour {
 			if(panel == template) {
 				continue;
 			}
-			panel.panelText = Instantiate(template.panelText, panel.transform, false) as Text;
+			panel.panelText = Instantiate(template.panelText, panel.transform, false);
 			panel.itemSlots = new GameObject[template.itemSlots.Length];
 			for(int i = 0; i < panel.itemSlots.Length; i++) {
-				panel.itemSlots[i] = Instantiate(template.itemSlots[i], panel.transform, false) as GameObject;
+				panel.itemSlots[i] = Instantiate(template.itemSlots[i], panel.transform, false);
 			}
 			panel.displayUpdator = template.displayUpdator;
 		}

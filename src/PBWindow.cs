@@ -12,9 +12,9 @@ public class PBWindow : MonoBehaviour
 
 	private void Start()
 	{
-		RenderTexture val = new RenderTexture(Screen.width, Screen.height, 24);
-		mat.mainTexture = val;
-		cam.targetTexture = val;
+		RenderTexture texture = new RenderTexture(Screen.width, Screen.height, 24);
+		mat.mainTexture = texture;
+		cam.targetTexture = texture;
 	}
 
 	private void Update()

@@ -20,8 +20,8 @@ public class ShootingStar : MonoBehaviour
 		eulerAngles.z += 15f * deltaTime;
 		transform.eulerAngles = eulerAngles;
 		transform.position += -transform.right * 80f * deltaTime;
-		float num = Time.time - spawnTime;
-		if (num > 1f)
+		float age = Time.time - spawnTime;
+		if (age > 1f)
 		{
 			Object.Destroy(gameObject);
 		}

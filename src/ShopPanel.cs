@@ -22,7 +22,7 @@ public class ShopPanel : MonoBehaviour {
 		panelText.text = title;
 		for(int i = 0; i < itemSlots.Length; i++) {
 			GameObject container = itemSlots[i];
-			GameObject icon = Instantiate(iconPrefab, container.transform, false) as GameObject;
+			GameObject icon = Instantiate(iconPrefab, container.transform, false);
 			// Kept as child 0, where DisplayUpdator looks for it.
 			icon.transform.SetAsFirstSibling();
 			Image[] images = icon.GetComponentsInChildren<Image>();

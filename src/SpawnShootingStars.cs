@@ -10,10 +10,10 @@ public class SpawnShootingStars : MonoBehaviour
 	private void FixedUpdate()
 	{
 		float fixedDeltaTime = Time.fixedDeltaTime;
-		float num = Random.Range(0f, 1.5f);
+		float roll = Random.Range(0f, 1.5f);
 		// Chance per step is fixedDeltaTime / 1.5; a 0.02 s step gives about 1.3%, near 0.67 stars
 		// per second.
-		if (fixedDeltaTime > num)
+		if (fixedDeltaTime > roll)
 		{
 			SpawnStar();
 		}
@@ -21,10 +21,10 @@ public class SpawnShootingStars : MonoBehaviour
 
 	public void SpawnStar()
 	{
-		float num = Random.Range(-15f, 8f);
-		Vector2 val = new Vector2(30f, num);
-		GameObject gameObject = Object.Instantiate<GameObject>(ssPrefab);
-		gameObject.transform.SetParent(transform);
-		gameObject.transform.localPosition = val;
+		float y = Random.Range(-15f, 8f);
+		Vector2 localPos = new Vector2(30f, y);
+		GameObject star = Object.Instantiate<GameObject>(ssPrefab);
+		star.transform.SetParent(transform);
+		star.transform.localPosition = localPos;
 	}
 }

@@ -17,7 +17,7 @@ public class Spinner : MonoBehaviour
 	public void LookAt(int x)
 	{
 		// Steps of 45 degrees, negated; for example, x = 2 gives -90.
-		targetAngle = (float)(-x) * 45f;
+		targetAngle = -x * 45f;
 	}
 
 	private void Update()
@@ -26,8 +26,8 @@ public class Spinner : MonoBehaviour
 		// Caps the step at 0.1 s so one long frame cannot overshoot.
 		deltaTime = Mathf.Min(deltaTime, 0.1f);
 		Vector3 eulerAngles = transform.eulerAngles;
-		float num = Util.FixEulerAng(targetAngle - eulerAngles.y);
-		vel += num * kp * deltaTime;
+		float angleError = Util.FixEulerAng(targetAngle - eulerAngles.y);
+		vel += angleError * kp * deltaTime;
 		vel -= vel * kd * deltaTime;
 		eulerAngles.y += vel * deltaTime;
 		transform.eulerAngles = eulerAngles;

@@ -54,8 +54,8 @@ public class Tip : MonoBehaviour
 		{
 			// Ongoing
 
-			float elapsedTime2 = (elapsedTime - fadeDuration);
-			float elapsedFraction = elapsedTime2 / animationDuration;
+			float phaseElapsed = (elapsedTime - fadeDuration);
+			float elapsedFraction = phaseElapsed / animationDuration;
 
 			TryDraw(elapsedFraction, 1f);
 		}
@@ -63,9 +63,9 @@ public class Tip : MonoBehaviour
 		{
 			// Fade out
 
-			float elapsedTime2 = (elapsedTime - fadeDuration - animationDuration);
+			float phaseElapsed = (elapsedTime - fadeDuration - animationDuration);
 			// The fade-out lasts 1 - fadeDuration, which is 0.5 s.
-			float elapsedFraction = elapsedTime2 / (1f - fadeDuration);
+			float elapsedFraction = phaseElapsed / (1f - fadeDuration);
 
 			TryDraw(1f, 1f - elapsedFraction);
 		}

@@ -23,7 +23,7 @@ public class TipDrag : Tip
 		Vector2 start = this.start();
 		Vector2 end = this.end();
 		Vector2 lerp = Vector2.Lerp(start, end, t);
-		Vector2 deltaNot = (end - start);
+		Vector2 direction = (end - start);
 
 		MultiLineRenderer.DrawLine(start, lerp, lineThickness, whiteTransparent); // inner line
 		MultiLineRenderer.DrawLineDotted(end, lerp, lineThickness, lineDotSolidLen, lineDotSpaceLen, whiteTransparent); // outer dotted line
@@ -31,7 +31,7 @@ public class TipDrag : Tip
 		// Pointer
 		pointer.color = whiteTransparent;
 		pointer.transform.localPosition = Vector2.Lerp(start, end, t);
-		float angle = Util.FixEulerAng(Mathf.Atan2(deltaNot.y, deltaNot.x) * Mathf.Rad2Deg);
+		float angle = Util.FixEulerAng(Mathf.Atan2(direction.y, direction.x) * Mathf.Rad2Deg);
 		// A direction whose angle magnitude exceeds 90 degrees is turned by 180, e.g. 135 becomes
 		// -45.
 		if (Mathf.Abs(angle) > 90)

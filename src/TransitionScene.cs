@@ -62,7 +62,7 @@ public class TransitionScene : MonoBehaviour
 		if (dir == TransitioningDir.IN)
 		{
 			// Unscaled time keeps fading when timeScale is 0; at speed 2 each half lasts 0.5 s.
-			opacity += 2f * Time.unscaledDeltaTime;
+			opacity += SPEED * Time.unscaledDeltaTime;
 			if (opacity >= 1f)
 			{
 				opacity = 1f;
@@ -75,7 +75,7 @@ public class TransitionScene : MonoBehaviour
 		}
 		else if (dir == TransitioningDir.OUT)
 		{
-			opacity -= 2f * Time.unscaledDeltaTime;
+			opacity -= SPEED * Time.unscaledDeltaTime;
 			if (opacity <= 0f)
 			{
 				opacity = 0f;
@@ -83,9 +83,9 @@ public class TransitionScene : MonoBehaviour
 				Object.Destroy(gameObject);
 			}
 		}
-		Image component = GetComponent<Image>();
-		Color color = component.color;
+		Image image = GetComponent<Image>();
+		Color color = image.color;
 		color.a = opacity;
-		component.color = color;
+		image.color = color;
 	}
 }

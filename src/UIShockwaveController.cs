@@ -8,7 +8,7 @@ public class UIShockwaveController : MonoBehaviour {
 	GameObject[] shockwaves;
 
 	public void CreateShockwave(Vector2 pos, float intensity) {
-		GameObject go = (GameObject)Instantiate(prefab, transform, false);
+		GameObject go = Instantiate(prefab, transform, false);
 		go.transform.localPosition = pos;
 		go.GetComponent<UIShockwave>().intensity = intensity;
 	}

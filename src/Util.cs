@@ -56,7 +56,7 @@ public class Util {
     {
         seed = Mod(seed, 10000);
 
-        float seedf = (float)seed * Mathf.PI;
+        float seedf = seed * Mathf.PI;
 
         return Mathf.PerlinNoise(x + seedf, x * 0.5f + seedf);
     }
@@ -65,10 +65,10 @@ public class Util {
 
     public static Color GenerateEntityColor(Color baseColor, float healthFraction, float lastDamagedTime)
     {
-        float damagePercent = Time.time - lastDamagedTime;
+        float timeSinceDamage = Time.time - lastDamagedTime;
         // The flash fades linearly over 0.2 s after damage; 0.1 s after damage, hurtPercent is
         // 0.5.
-        float hurtPercent = Mathf.Max(0, 1-damagePercent*5);
+        float hurtPercent = Mathf.Max(0, 1-timeSinceDamage*5);
 
         var color = Color.Lerp(baseColor, hurtColor, hurtPercent);
 
@@ -141,15 +141,15 @@ public class Util {
     {
         // The physics material and drag come from the ship prefab's body. The mass comes from a
         // PartBase on the rig when one is present.
-        Rigidbody2D baseComponent = ResourceLoader.prefabShip.GetComponent<Rigidbody2D>();
-        Rigidbody2D thisComponent = rig.AddComponent<Rigidbody2D>();
+        Rigidbody2D prefabBody = ResourceLoader.prefabShip.GetComponent<Rigidbody2D>();
+        Rigidbody2D body = rig.AddComponent<Rigidbody2D>();
         
-        thisComponent.sharedMaterial = baseComponent.sharedMaterial;
-        thisComponent.drag = baseComponent.drag;
-        thisComponent.angularDrag = baseComponent.angularDrag;
+        body.sharedMaterial = prefabBody.sharedMaterial;
+        body.drag = prefabBody.drag;
+        body.angularDrag = prefabBody.angularDrag;
 
-        if (thisComponent.GetComponent<PartBase>() != null)
-            thisComponent.mass = thisComponent.GetComponent<PartBase>().GetMass() * 1f;
+        if (body.GetComponent<PartBase>() != null)
+            body.mass = body.GetComponent<PartBase>().GetMass() * 1f;
     }
 
     public static int ClampInt(int x, int min, int max)

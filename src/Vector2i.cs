@@ -59,9 +59,9 @@ public struct Vector2i {
         if (obj.GetType() != typeof(Vector2i))
             return false;
 
-        var nvec = ((Vector2i)obj);
+        var other = ((Vector2i)obj);
 
-        return (x == nvec.x && y == nvec.y);
+        return (x == other.x && y == other.y);
     }
 
     public override int GetHashCode()
