@@ -24,7 +24,7 @@ public class Case : MonoBehaviour {
 	public Item prize;
 
 	void Start() {
-		lastGuide = Time.time - Case.maxSpeed;
+		lastGuide = Time.time - 1000f;
 	}
 
 	void Update() {
