@@ -204,7 +204,7 @@ public class ChaseCam : MonoBehaviour {
 		return Mathf.Lerp(this.minSize * (1f + zoomOption), maxSize * (1f + zoomOption * 0.2f), speed / ChaseCam.sizeMaxExpectedVel);
 	}
 		
-	public Vector3 ViewportToWorldPoint2(Vector2 viewport) {
+	public Vector3 ViewportToRegularWorldPoint(Vector2 viewport) {
 		Camera c = base.GetComponent<Camera>();
 		var pos = base.transform.position;
 		var size = c.orthographicSize;

@@ -84,7 +84,7 @@ public class Guide : MonoBehaviour
 
         if (part != null)
         {
-            if (SaveLoad.fieldNumPartsConnectedThisGame < 2 && tip == null)
+            if (SaveLoad.numPartsConnectedThisGame < 2 && tip == null)
             {
                 // The delegates are read on every draw, so the tip follows the part and the ship
                 // as they move.

@@ -149,7 +149,7 @@ public class PersistentTouch {
         get { return sourceTouch.altitudeAngle; }
     }
 
-    public float azimuthAngleAngle {
+    public float azimuthAngle {
         get { return sourceTouch.azimuthAngle; }
     }
 

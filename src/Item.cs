@@ -31,7 +31,7 @@ public abstract class Item {
         item.SerializeAll(writer);
     }
 
-    public static Item DeserializedAmbiguous(ReaderWrapper reader) {
+    public static Item DeserializeAmbiguous(ReaderWrapper reader) {
         int id = reader.ReadInt32();
 
         switch (id) {

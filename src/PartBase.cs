@@ -236,7 +236,7 @@ public class PartBase : MonoBehaviour {
 		return new List<Measure>();
 	}
 
-	public int GetTierGetCashReward(Tier tier) {
+	public int GetTierCashReward(Tier tier) {
 		Tier oldTier = this.tier;
 		this.tier = tier;
 		int cash = GetCashReward();
@@ -279,7 +279,7 @@ public class PartBase : MonoBehaviour {
 
 	public virtual void OnMount() { // called when the part is added to the ship
 		if (!(this is PartCore) && GetShipCode() == Ship.local)
-			SaveLoad.fieldNumPartsConnectedThisGame++;
+			SaveLoad.numPartsConnectedThisGame++;
 	}
 
 	public virtual void OnUnmount() { // called when the part is removed from the ship

@@ -28,7 +28,7 @@ public partial class RandomSpawner: MonoBehaviour {
         if (Ship.local == null) {
             return;
         }
-        if (!SaveLoad.flagHasUsedInput) {
+        if (!SaveLoad.hasUsedInput) {
             return;
         }
 

@@ -157,7 +157,7 @@ public class ReaderWrapper : BinaryReader {
 
         FixRigidbody2D(asteroid.GetComponent<Rigidbody2D>());
 
-        Item.DeserializedAmbiguous(this);
+        Item.DeserializeAmbiguous(this);
 
         return asteroid;
     }
@@ -178,7 +178,7 @@ public class ReaderWrapper : BinaryReader {
         GameObject caseObj = GameObject.Instantiate(ResourceLoader.casePrefab, pos, Quaternion.identity);
         Case caseCode = caseObj.GetComponent<Case>();
 
-        Item prize = Item.DeserializedAmbiguous(this);
+        Item prize = Item.DeserializeAmbiguous(this);
         caseCode.prize = prize;
 
         int respins = ReadInt32();
@@ -190,7 +190,7 @@ public class ReaderWrapper : BinaryReader {
         return caseCode;
     }
 
-    public Case[] RecreatCases() {
+    public Case[] RecreateCases() {
         int count = ReadInt32();
         Case[] cases = new Case[count];
         for (int i = 0; i < count; i++) {

@@ -12,9 +12,9 @@ public class SaveLoad {
         private set;
     }
 
-    public static int fieldNumGames;
-    public static int fieldNumLaunches;
-    public static int fieldNumPartsConnectedThisGame;
+    public static int numGames;
+    public static int numLaunches;
+    public static int numPartsConnectedThisGame;
 
     const int gameFileVersion = 0;
 
@@ -29,14 +29,14 @@ public class SaveLoad {
 
         LoadMeta();
 
-        fieldNumLaunches++;
+        numLaunches++;
     }
 
     static void StartFresh() {
         Debug.Log("Starting a fresh game");
         RandomSpawner.xp = 0;
         Ship.kills = 0;
-        fieldNumPartsConnectedThisGame = 0;
+        numPartsConnectedThisGame = 0;
 
         GameObject shipObj = GameObject.Instantiate(ResourceLoader.prefabShip,
                  Vector2.zero, Quaternion.identity);
@@ -61,7 +61,7 @@ public class SaveLoad {
         PartBase thruster2 = PartBase.SpawnLonePart(ResourceLoader.prefabPartThruster, new Vector2(1.4f, -10), null, Quaternion.Euler(0, 0, 180));
         thruster2.GetComponent<Rigidbody2D>().velocity = new Vector2(0, 6);
 
-        fieldNumGames++;
+        numGames++;
     }
 
     public static void LoadMeta() {
@@ -75,13 +75,13 @@ public class SaveLoad {
         Debug.Log("..version #" + version);
 
         if (metaFile.HasValue("numLaunches")) {
-            fieldNumLaunches = metaFile.GetInt("numLaunches");
+            numLaunches = metaFile.GetInt("numLaunches");
         } else {
             Debug.LogWarning("metaFile missing numLaunches");
         }
 
         if (metaFile.HasValue("numGames")) {
-            fieldNumGames = metaFile.GetInt("numGames");
+            numGames = metaFile.GetInt("numGames");
         } else {
             Debug.LogWarning("metaFile missing numGames");
         }
@@ -168,13 +168,13 @@ public class SaveLoad {
         }
 
         if (gameFile.HasValue("numPartsConnectedThisGame")) {
-            fieldNumPartsConnectedThisGame = gameFile.GetInt("numPartsConnectedThisGame");
+            numPartsConnectedThisGame = gameFile.GetInt("numPartsConnectedThisGame");
         } else {
             Debug.LogWarning("gameFile missing numPartsConnectedThisGame!");
         }
 
         if (gameFile.HasValue("cases")) {
-            gameFile.GetReader("cases").RecreatCases();
+            gameFile.GetReader("cases").RecreateCases();
         } else {
             Debug.Log("gameFile missing cases");
         }
@@ -196,10 +196,10 @@ public class SaveLoad {
 
     public static void StartGame() {
         if (gameFile.isEmpty) {
-            flagHasUsedInput = false;
+            hasUsedInput = false;
             StartFresh();
         } else {
-            flagHasUsedInput = true;
+            hasUsedInput = true;
             LoadGame();
         }
     }
@@ -250,7 +250,7 @@ public class SaveLoad {
         byte[] lonePartBytes = lonePartsWriter.FlushAndReturn();
         gameFile.SetBytes("loneParts", lonePartBytes);
 
-        gameFile.SetInt("numPartsConnectedThisGame", fieldNumPartsConnectedThisGame);
+        gameFile.SetInt("numPartsConnectedThisGame", numPartsConnectedThisGame);
 
         Case[] allCasesInScene = GameObject.FindObjectsOfType<Case>();
         WriterWrapper cases = new WriterWrapper().WriteCases(allCasesInScene);
@@ -270,8 +270,8 @@ public class SaveLoad {
         Debug.Log("Saving meta");
         metaFile.SetInt("version", 0);
 
-        metaFile.SetInt("numLaunches", fieldNumLaunches);
-        metaFile.SetInt("numGames", fieldNumGames);
+        metaFile.SetInt("numLaunches", numLaunches);
+        metaFile.SetInt("numGames", numGames);
         metaFile.SetInt("cash", CoinController.cash + CoinController.unabsorbedCash);
         metaFile.SetInt("xpHighScore", RandomSpawner.xpHighScore);
         metaFile.SetInt("numKillsTotal", Ship.killsTotal);
@@ -286,5 +286,5 @@ public class SaveLoad {
         Debug.Log("Deleted game save (only)");
     }
 
-    public static bool flagHasUsedInput = false;
+    public static bool hasUsedInput = false;
 }

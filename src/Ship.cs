@@ -114,7 +114,7 @@ public class Ship : MonoBehaviour
 		this.fire = (Input.GetKey("space") || Main.fireInput);
 		if (this.movement != Vector2.zero)
 		{
-			SaveLoad.flagHasUsedInput = true;
+			SaveLoad.hasUsedInput = true;
 		}
 	}
 
@@ -251,7 +251,7 @@ public class Ship : MonoBehaviour
 		if (this.isPlayer && (!(partBase is PartCore) || partBase.GetTier().level != 0))
 		{
 			float cashReward = partBase.GetCashReward() * partBase.GetTier().multiplier;
-			float bestCashReward = Ship.bestPartPrefab.GetTierGetCashReward(Tier.tiers[Ship.bestPartTier]);
+			float bestCashReward = Ship.bestPartPrefab.GetTierCashReward(Tier.tiers[Ship.bestPartTier]);
 			bestCashReward *= Tier.tiers[Ship.bestPartTier].multiplier;
 			if (cashReward > bestCashReward || (Ship.bestPartPrefab is PartCore && Ship.bestPartTier == 0))
 			{

@@ -148,12 +148,12 @@ public class WriterWrapper : BinaryWriter
 		this.Write(count);
 		foreach (Case caseCode in cases)
 		{
-			this.WriterCase(caseCode);
+			this.WriteCase(caseCode);
 		}
 		return this;
 	}
 
-	public WriterWrapper WriterCase(Case caseCode)
+	public WriterWrapper WriteCase(Case caseCode)
 	{
 		this.WriteVector2(caseCode.transform.position);
 		Item.SerializeItem(this, caseCode.prize);

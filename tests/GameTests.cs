@@ -113,8 +113,8 @@ public class GameTests {
         Assert.Contains("Game Saved", Play.Do("apppause"));
         DatFile meta = new DatFile("meta.dat");
         Assert.Equal(12, meta.GetInt("cash"));
-        Assert.Equal(SaveLoad.fieldNumLaunches, meta.GetInt("numLaunches"));
-        Assert.Equal(SaveLoad.fieldNumGames, meta.GetInt("numGames"));
+        Assert.Equal(SaveLoad.numLaunches, meta.GetInt("numLaunches"));
+        Assert.Equal(SaveLoad.numGames, meta.GetInt("numGames"));
         Assert.Equal(RandomSpawner.xpHighScore, meta.GetInt("xpHighScore"));
         Assert.Equal(Ship.killsTotal, meta.GetInt("numKillsTotal"));
         Assert.False(meta.GetBoolean("premium"));
@@ -505,7 +505,7 @@ public class GameTests {
         Assert.Single(Ship.local.parts);
         Ship.kills = 3;
         RandomSpawner.xp = 400;
-        SaveLoad.fieldNumPartsConnectedThisGame = 2;
+        SaveLoad.numPartsConnectedThisGame = 2;
         gun = PartBase.SpawnLonePart(ResourceLoader.prefabPartTurret, new Vector2(0, 3));
         Shoot(gun, Ship.local.core, 10000);
         Shoot(gun, Asteroid.SpawnAsteroid(new Vector2(0, 6), 1).GetComponent<Asteroid>(), 1);
@@ -514,7 +514,7 @@ public class GameTests {
         Play.Do("click \"Canvas/Play Button\"", "frames 45");
         Assert.Equal(0, RandomSpawner.xp);
         Assert.Equal(0, Ship.kills);
-        Assert.Equal(0, SaveLoad.fieldNumPartsConnectedThisGame);
+        Assert.Equal(0, SaveLoad.numPartsConnectedThisGame);
         Play.NoErrors();
     }
 

@@ -92,7 +92,7 @@ public class RuleTests {
         Case box = Object.Instantiate(ResourceLoader.casePrefab, new Vector3(-20, 3), Quaternion.identity).GetComponent<Case>();
         box.prize = new ItemCash(75);
         box.claimed = true;
-        Case boxBack = RoundTrip(w => w.WriterCase(box), r => r.RecreateCase());
+        Case boxBack = RoundTrip(w => w.WriteCase(box), r => r.RecreateCase());
         Assert.Equal(75, Assert.IsType<ItemCash>(boxBack.prize).cash);
         Assert.True(boxBack.claimed);
         Assert.Equal(new Vector3(-20, 3), boxBack.transform.position);
