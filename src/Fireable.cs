@@ -102,8 +102,7 @@ public class Fireable: MonoBehaviour {
                 Main.instance.GetComponent<ChaseCam>().Shake(dir*screenShakeIntensity);
             }
 
-            var part = gameObject.GetComponent<PartBase>();
-            Audio.Play(part.GetFireAudioClip(fired), true);
+            Audio.Play(partBase.GetFireAudioClip(fired), true);
 
             if (rootShip.isPlayer) {
                 Main.instance.GetComponent<DraggingController>().ReleaseAllParts();

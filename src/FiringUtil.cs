@@ -90,9 +90,7 @@ public class FiringUtil {
 					if (Ship.local != null && hit.collider.transform.root.gameObject == Ship.local.gameObject) {
 						float kickStrength = damaged ? BULLET_IMPULSE : 0.2f;
 
-						float calcKick = kickStrength;
-
-						Camera.main.GetComponent<ChaseCam>().Shake(dir.normalized * calcKick, true);
+						Camera.main.GetComponent<ChaseCam>().Shake(dir.normalized * kickStrength, true);
 					}
 				}
             }
@@ -100,8 +98,7 @@ public class FiringUtil {
 				GameObject hitObj = hit.collider.gameObject;
 				// asteroid or lootbox
 				if (hitObj.GetComponent<Asteroid>() != null) {
-					GameObject astObj = hitObj;
-					Asteroid ast = astObj.GetComponent<Asteroid>();
+					Asteroid ast = hitObj.GetComponent<Asteroid>();
 					ast.Damage(damage, dir);
 				}
                 if (hitObj.GetComponent<Case>() != null) {

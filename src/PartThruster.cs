@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Collections.Generic;
 
 public class PartThruster : PartBase
 {
@@ -54,9 +55,9 @@ public class PartThruster : PartBase
 		return ResourceLoader.iconThruster;
 	}
 
-	public override global::System.Collections.Generic.List<Measure> GetOtherMeasures(Tier tier)
+	public override List<Measure> GetOtherMeasures(Tier tier)
 	{
-		global::System.Collections.Generic.List<Measure> otherMeasures = base.GetOtherMeasures(tier);
+		List<Measure> otherMeasures = base.GetOtherMeasures(tier);
 		otherMeasures.Add(new Measure(Measure.Type.Speed, Mathf.RoundToInt(100f * tier.multiplier), Mathf.RoundToInt(100f * Tier.Max.multiplier)));
 		return otherMeasures;
 	}

@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using System.Collections.Generic;
 
 public class PartTurret : PartBase
 {
@@ -53,9 +54,9 @@ public class PartTurret : PartBase
 		return ResourceLoader.iconTurret;
 	}
 
-	public override global::System.Collections.Generic.List<Measure> GetOtherMeasures(Tier tier)
+	public override List<Measure> GetOtherMeasures(Tier tier)
 	{
-		global::System.Collections.Generic.List<Measure> otherMeasures = base.GetOtherMeasures(tier);
+		List<Measure> otherMeasures = base.GetOtherMeasures(tier);
 		Fireable fireable = base.GetComponent<Fireable>();
 		otherMeasures.Add(new Measure(Measure.Type.Damage, fireable.GetTierDamage(tier) * fireable.shots, Fireable.GetHighestPossibleDamage()));
 		otherMeasures.Add(new Measure(Measure.Type.Speed, Mathf.RoundToInt((float)FiringUtil.TICKS_PER_SECOND / fireable.cooldownTicks * 100f), Fireable.GetHighestPossibleRate()));
