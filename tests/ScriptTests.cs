@@ -33,6 +33,9 @@ public class ScriptTests {
         int a = Audio.Play(Audio.clipThruster, false, 1, 1, true), b = Audio.Play(Audio.clipThruster, false, 1, 1, true);
         Audio.PauseAll();
         Assert.False(Play.Playing("thruster"));
+        Audio.ResumeAll();
+        Assert.Equal(2, pool.Count(s => s.isPlaying && s.clip.name == "thruster"));
+        Audio.PauseAll();
         Audio.Stop(a);
         Audio.ResumeAll();
         Assert.Equal(1, pool.Count(s => s.isPlaying && s.clip.name == "thruster"));
