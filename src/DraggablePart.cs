@@ -141,7 +141,7 @@ public class DraggablePart : Draggable {
 
                     if (Mathf.Abs(localPos.x - Mathf.Round(localPos.x)) < SNAP_MAX_DIST &&
                         Mathf.Abs(localPos.y - Mathf.Round(localPos.y)) < SNAP_MAX_DIST &&
-                        Mathf.Abs(angle - Mathf.Round(angle / 90) * 90) < SNAP_MAX_DEGREES) {
+                        Mathf.Abs(angle - Mathf.Round(angle)) < SNAP_MAX_DEGREES) {
 
                         if (ship.TryMountPart(
                             gameObject,
